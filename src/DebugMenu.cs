@@ -1,0 +1,25 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class DebugMenu : MonoBehaviour
+{
+    [SerializeField] private GameObject    m_debugMenuDummy;
+    [SerializeField] private InputField    m_changeLevelInputField;
+
+    private void Start()
+    {
+        m_debugMenuDummy.SetActive(false);
+    }
+
+    public void OnToggleDebugMenuButtonClick()
+    {
+        m_debugMenuDummy.SetActive(!m_debugMenuDummy.activeSelf);
+    }
+
+    public void OnChangeLevelButtonClick()
+    {
+        SingletonGameObject<GameplayManager>.Instance.EndlessModeLevel = int.Parse(m_changeLevelInputField.text.Trim());
+        SingletonGameObject<GameplayManager>.Instance.SaveGameState();
+        OnToggleDebugMenuButtonClick();
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Это заглушка для MonoBehaviour
+/// </summary>
+public class EmptyComponent : MonoBehaviour
+{
+    
+}
