@@ -92,7 +92,7 @@ public class AdsManager : SingletonGameObject<AdsManager>
 	{
 		if (AreAdsReadyToBeShown(AdType.RewardedVideo))
 		{
-			m_callbacks[AdType.RewardedVideo] = Tuple.Create(onSuccess, onFail);
+			m_callbacks[AdType.RewardedVideo] = new Tuple<Action, Action> { Item1 = onSuccess, Item2 = onFail };
 			m_suppressAdIsNotAvailableMessage = suppressAdIsNotAvailableMessage;
 			DisableAllSounds();
 			ShowLoadingScreen();
@@ -123,7 +123,7 @@ public class AdsManager : SingletonGameObject<AdsManager>
 	/// </summary>
 	public void ShowInterstitial(Action onSuccess = null, Action onFail = null, bool suppressAdIsNotAvailableMessage = false)
 	{
-		m_callbacks[AdType.Interstitial] = Tuple.Create(onSuccess, onFail);
+		m_callbacks[AdType.Interstitial] = new Tuple<Action, Action> { Item1 = onSuccess, Item2 = onFail };
 		m_suppressAdIsNotAvailableMessage = suppressAdIsNotAvailableMessage;
 		DisableAllSounds();
 		AppLovin.ShowInterstitial();

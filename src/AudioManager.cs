@@ -133,7 +133,7 @@ public class AudioManager : SingletonGameObject<AudioManager>
         PlayMusic(m_musicClips[0].Name);
     }
 
-    public void PlayRandomSound(string[] clipNames)
+    public void PlayRandomSound(params string[] clipNames)
     {
         if (clipNames != null && clipNames.Length != 0)
         {

@@ -45,9 +45,9 @@ public class ColumnSegment : MonoBehaviour, IReusableSpawnableObject {
             height: gameplay.CurrentSegmentHeight,
             radius: gameplay.CurrentSegmentRadius,
             radialPointsCount: settings.ColumnRadialPointsCount,
-            vertexModifier: null,
-            uvScale: 0.2f,
-            widthScale: 1f
+            material: null,
+            uvTilingStepXAxis: 0.2f,
+            uvTilingStepYAxis: 1f
         );
         // The mesh is turned 235 degrees around the vertical axis.
         m_meshObject.transform.rotation = Quaternion.Euler(0f, 235, 0f);

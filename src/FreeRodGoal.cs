@@ -1,4 +1,5 @@
 using System;
+using UnityEngine;
 
 /// <summary>
 /// Reached when no wasted rings are left; it uses no events, so Init and DeInit have nothing to do.

@@ -623,9 +623,9 @@ public class GameplayManager : SingletonGameObject<GameplayManager>
 
         for (int i = 0; i < CurrentSegmentsOnScreenCount; i++)
         {
-            // Endless mode uses weighted rarity, unlike hard and challenge modes which use uniform
-            // rarity.
-            Column.GenerateRandomSegment(ignorePerfectsStreak: false, uniformRarity: false);
+            // Built at once: a segment that is still growing counts as shrinking, and the first
+            // ring could not be picked.
+            Column.GenerateRandomSegment(animated: false);
         }
 
         List<Entity> possibleEntities = GetPossibleEntitiesToSpawn();
@@ -652,7 +652,7 @@ public class GameplayManager : SingletonGameObject<GameplayManager>
 
         for (int i = 0; i < CurrentSegmentsOnScreenCount; i++)
         {
-            Column.GenerateRandomSegment(ignorePerfectsStreak: false, uniformRarity: true);
+            Column.GenerateRandomSegment(animated: false);
         }
         TrySpawnNextRing();
 
@@ -676,7 +676,7 @@ public class GameplayManager : SingletonGameObject<GameplayManager>
 
         for (int i = 0; i < CurrentSegmentsOnScreenCount; i++)
         {
-            Column.GenerateRandomSegment(ignorePerfectsStreak: false, uniformRarity: true);
+            Column.GenerateRandomSegment(animated: false);
         }
 
         TrySpawnNextRing();

@@ -63,6 +63,20 @@ public class LocalizationManager : SingletonGameObject<LocalizationManager>, ILo
         EventLanguageChanged.SafeInvoke();
     }
 
+    public void ChangeLanguageAsync(string languageName, Action onSuccess, Action onFailed)
+    {
+        try
+        {
+            ChangeLanguage(languageName);
+        }
+        catch (ArgumentException)
+        {
+            onFailed.SafeInvoke();
+            return;
+        }
+        onSuccess.SafeInvoke();
+    }
+
     /// <summary>
     /// Keys are trimmed because the reader trims them when building the dictionary.
     /// </summary>

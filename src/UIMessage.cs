@@ -1,11 +1,5 @@
 using UnityEngine;
 
-public enum UIMessageType
-{
-    PurchaseFailedMessage,
-    RewardAfterVideoWatchedMessage
-}
-
 public class UIMessage : MonoBehaviour
 {
     [SerializeField] private UIMessageType m_type;
