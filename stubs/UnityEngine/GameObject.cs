@@ -81,8 +81,16 @@ namespace UnityEngine
             return (T)AddComponent(typeof(T));
         }
 
+        /// <summary> Adds the components that the type requires first, as Unity does. </summary>
         public Component AddComponent(Type type)
         {
+            foreach (RequireComponent required in type.GetCustomAttributes(typeof(RequireComponent), true))
+            {
+                if (GetComponent(required.m_Type0) == null)
+                {
+                    AddComponent(required.m_Type0);
+                }
+            }
             var component = (Component)Activator.CreateInstance(type, true);
             AttachComponent(component);
             if (activeInHierarchy && component is MonoBehaviour)
@@ -130,6 +138,11 @@ namespace UnityEngine
                 }
             }
             return default(T);
+        }
+
+        public Component GetComponent(Type type)
+        {
+            return m_components.Find(c => type.IsInstanceOfType(c));
         }
 
         public T[] GetComponents<T>()
