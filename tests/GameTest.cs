@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -13,6 +15,13 @@ public abstract class GameTest : IDisposable
     protected GameTest()
     {
         Engine.Reset();
+        AppLovin.Reset();
+        UnityEngine.Purchasing.UnityPurchasing.Reset();
+        GooglePlayGames.PlayGamesPlatform.Reset();
+        GameAnalyticsSDK.GameAnalytics.Reset();
+        AndroidJavaObject.Reset();
+        Application.OpenedURLs.Clear();
+        Application.systemLanguage = SystemLanguage.English;
         Debug.Quiet = true;
         Debug.Errors.Clear();
         UnityEngine.Random.InitState(1);
@@ -23,13 +32,164 @@ public abstract class GameTest : IDisposable
 
     public void Dispose()
     {
+        Exception[] thrown = Engine.Exceptions.ToArray();
         Engine.Reset();
         Directory.Delete(DataPath, true);
+        // Unity logs what its callbacks throw and goes on; a test must not hide such a fault.
+        Assert.Empty(thrown);
     }
+
+    protected GameplayManager Gameplay { get { return GameplayManager.Instance; } }
+
+    protected GameState State { get { return MainManager.Instance.GameState; } }
 
     /// <summary> The game as the player finds it after the app closed and opened again. </summary>
     protected void Restart()
     {
+        Engine.RunSeconds(1.1f);
         Engine.Reset();
+        Start();
+    }
+
+    /// <summary> The start as the host runs it, and its first frame. </summary>
+    protected void Start()
+    {
+        GameStart.Load();
+        Engine.RunFrame();
+    }
+
+    /// <summary> A returning player: a best score above 1 keeps the tutorial away. </summary>
+    protected void StartReturningPlayer(int bestScore = 2)
+    {
+        PersistentDataManager.Instance.SetValue("HighScore", bestScore);
+        Start();
+    }
+
+    protected T Find<T>() where T : Component
+    {
+        return Engine.SceneObjects.Where(go => go.activeInHierarchy).Select(go => go.GetComponent<T>()).FirstOrDefault(c => c != null);
+    }
+
+    protected List<T> FindAll<T>() where T : Component
+    {
+        return Engine.SceneObjects.Where(go => go.activeInHierarchy).Select(go => go.GetComponent<T>()).Where(c => c != null).ToList();
+    }
+
+    protected GameObject Ui(string path)
+    {
+        return Engine.SceneObjects.FirstOrDefault(go => PathOf(go) == "Canvas/" + path);
+    }
+
+    protected string Text(string path)
+    {
+        return Ui(path).GetComponent<UnityEngine.UI.Text>().text;
+    }
+
+    protected bool Shown(string path)
+    {
+        GameObject go = Ui(path);
+        return go != null && go.activeInHierarchy;
+    }
+
+    private static string PathOf(GameObject go)
+    {
+        return go.transform.parent == null ? go.name : PathOf(go.transform.parent.gameObject) + "/" + go.name;
+    }
+
+    /// <summary> Runs frames until the condition holds; fails after the time limit. </summary>
+    protected void RunUntil(Func<bool> condition, float seconds = 30)
+    {
+        for (int frame = 0; frame < seconds * 60; frame++)
+        {
+            if (condition())
+            {
+                return;
+            }
+            Engine.RunFrame();
+        }
+        Assert.True(condition(), "condition not met within " + seconds + " s");
+    }
+
+    /// <summary> The segments that a tap now would resolve the current ring against. </summary>
+    protected List<ColumnSegment> TouchedSegments()
+    {
+        Ring ring = Gameplay.CurrentRing;
+        if (ring == null)
+        {
+            return new List<ColumnSegment>();
+        }
+        float y = ring.transform.position.y;
+        return Gameplay.Column.GetSegmentsTouchingHeightRange(y, y + Gameplay.CurrentRingHeight).Where(s => !s.IsShrinked).ToList();
+    }
+
+    /// <summary> The same-type run that a segment is part of, from the column's order. </summary>
+    protected int RunLength(ColumnSegment segment)
+    {
+        List<ColumnSegment> column = Gameplay.Column.GetComponentsInChildren<ColumnSegment>().OrderBy(s => s.transform.position.y).ToList();
+        int index = column.IndexOf(segment);
+        int length = 1;
+        for (int i = index - 1; i >= 0 && column[i].Entity.Type == segment.Entity.Type; i--)
+        {
+            length++;
+        }
+        for (int i = index + 1; i < column.Count && column[i].Entity.Type == segment.Entity.Type; i++)
+        {
+            length++;
+        }
+        return length;
+    }
+
+    /// <summary> Waits until the current ring takes taps and the touched segments pass the check, then taps. </summary>
+    protected void TapWhen(Func<Ring, List<ColumnSegment>, bool> check, float seconds = 30)
+    {
+        Ring current = null;
+        float currentSince = 0;
+        for (int frame = 0; frame < seconds * 60; frame++)
+        {
+            Ring ring = Gameplay.CurrentRing;
+            if (ring != current)
+            {
+                current = ring;
+                currentSince = Time.time;
+            }
+            if (ring != null && !Gameplay.IsPaused && Time.time - currentSince > SettingsManager.Instance.InputLockingDelayAfterRingSpawn + 0.02f && check(ring, TouchedSegments()))
+            {
+                Engine.Tap();
+                Engine.RunFrame();
+                return;
+            }
+            Engine.RunFrame();
+        }
+        Assert.Fail("no tap chance within " + seconds + " s");
+    }
+
+    /// <summary> Taps as soon as the ring touches a segment of its own type, so the game goes on. </summary>
+    protected void TapAnyMatch()
+    {
+        TapWhen((ring, segments) => segments.Exists(s => s.Entity.Type == ring.Entity.Type));
+    }
+
+    /// <summary> Rebuilds the column from the current skin's entities, bottom to top, and sets the falling ring's entity. </summary>
+    protected void Arrange(int ring, params int[] segments)
+    {
+        List<Entity> entities = Gameplay.CurrentSkin.Entities;
+        Gameplay.Column.Clear();
+        foreach (int index in segments)
+        {
+            Gameplay.Column.GenerateSegment(entities[index], animated: false);
+        }
+        Gameplay.RespawnCurrentRing(entities[ring]);
+    }
+
+    protected void StartEndless()
+    {
+        Find<MainMenuPanel>().OnStartButtonClick();
+        Engine.RunFrame();
+    }
+
+    /// <summary> Every touched segment has the ring's type. </summary>
+    protected static bool AllMatch(Ring ring, List<ColumnSegment> segments)
+    {
+        return segments.Count > 0 && segments.TrueForAll(s => s.Entity.Type == ring.Entity.Type);
     }
 }
