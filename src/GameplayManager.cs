@@ -210,9 +210,10 @@ public class GameplayManager : SingletonGameObject<GameplayManager>
                     // makes the modulo divide by zero.
                     int skinId = (EndlessModeLevel + (EndlessModeLevel % (skinsCount + 2))) % skinsCount;
                     return SingletonGameObject<SettingsManager>.Instance.SkinSettingsList[skinId];
-                // Only endless mode has a skin here; calling this in challenge or hard mode
-                // throws, which includes StartChallengeGame when the level has wasted rings and
-                // the combo and spawn paths that use CurrentSkin.
+                // Challenge and hard modes use the skin that the player selected in the shop.
+                case GameMode.Challenge:
+                case GameMode.Hard:
+                    return SingletonGameObject<SettingsManager>.Instance.SkinSettingsList.Find(x => x.Id == CurrentSkinId);
                 default:
                     throw new NotImplementedException("Unknown game mode: " + CurrentGameMode);
             }

@@ -35,6 +35,30 @@ public class MainMenuPanel : MonoBehaviour
         SingletonGameObject<MainManager>.Instance.GameState = GameState.StartEndlessGame;
     }
 
+    public void OnHardModeButtonClick()
+    {
+        SingletonGameObject<AudioManager>.Instance.PlaySound("StartButtonClick");
+        SingletonGameObject<MainManager>.Instance.GameState = GameState.StartHardGame;
+    }
+
+    public void OnLevelSelectionButtonClick()
+    {
+        SingletonGameObject<AudioManager>.Instance.PlaySound("ButtonClick");
+        SingletonGameObject<MainManager>.Instance.GameState = GameState.LevelSelectionScreen;
+    }
+
+    public void OnShopButtonClick()
+    {
+        SingletonGameObject<AudioManager>.Instance.PlaySound("ButtonClick");
+        SingletonGameObject<MainManager>.Instance.GameState = GameState.ShopScreen;
+    }
+
+    public void OnInfoButtonClick()
+    {
+        SingletonGameObject<AudioManager>.Instance.PlaySound("ButtonClick");
+        SingletonGameObject<MainManager>.Instance.GameState = GameState.InfoScreen;
+    }
+
     public void OnTurnOnSoundButtonClick()
     {
         SingletonGameObject<AudioManager>.Instance.SetAudioEnabled(true);

@@ -10,6 +10,16 @@ public class PausePanel : MonoBehaviour
     private void OnEnable()
     {
         SingletonGameObject<GameplayManager>.Instance.IsPaused = true;
+        if (SingletonGameObject<GameplayManager>.Instance.CurrentGameMode == GameplayManager.GameMode.Challenge)
+        {
+            foreach (Goal goal in SingletonGameObject<GameplayManager>.Instance.CurrentLevel.Goals)
+            {
+                GoalsListElement element = Instantiate(m_listElementPrefab);
+                element.SetInfo(goal);
+                element.transform.SetParent(transform, false);
+                m_elemetnsList.Add(element);
+            }
+        }
     }
 
     private void OnDisable()
@@ -24,14 +34,13 @@ public class PausePanel : MonoBehaviour
 
     public void OnResumeButtonClick()
     {
-        SingletonGameObject<MainManager>.Instance.GameState = GameState.EndlessGameplay;
         switch (SingletonGameObject<GameplayManager>.Instance.CurrentGameMode)
         {
             case GameplayManager.GameMode.Endless:
-                SingletonGameObject<MainManager>.Instance.GameState = GameState.ChallengeGameplay;
+                SingletonGameObject<MainManager>.Instance.GameState = GameState.EndlessGameplay;
                 break;
             case GameplayManager.GameMode.Challenge:
-                SingletonGameObject<MainManager>.Instance.GameState = GameState.EndlessGameplay;
+                SingletonGameObject<MainManager>.Instance.GameState = GameState.ChallengeGameplay;
                 break;
             case GameplayManager.GameMode.Hard:
                 SingletonGameObject<MainManager>.Instance.GameState = GameState.HardGameplay;
@@ -47,11 +56,11 @@ public class PausePanel : MonoBehaviour
         switch (SingletonGameObject<GameplayManager>.Instance.CurrentGameMode)
         {
             case GameplayManager.GameMode.Endless:
-                SingletonGameObject<GameplayManager>.Instance.DeInitCurrentLevel();
-                SingletonGameObject<MainManager>.Instance.GameState = GameState.StartChallengeGame;
+                SingletonGameObject<MainManager>.Instance.GameState = GameState.StartEndlessGame;
                 break;
             case GameplayManager.GameMode.Challenge:
-                SingletonGameObject<MainManager>.Instance.GameState = GameState.StartEndlessGame;
+                SingletonGameObject<GameplayManager>.Instance.DeInitCurrentLevel();
+                SingletonGameObject<MainManager>.Instance.GameState = GameState.StartChallengeGame;
                 break;
             case GameplayManager.GameMode.Hard:
                 SingletonGameObject<MainManager>.Instance.GameState = GameState.StartHardGame;
