@@ -95,6 +95,12 @@ public static class Program
             typeName = typeName.Substring(0, hash);
         }
         MonoBehaviour component = ActiveObjects().SelectMany(go => go.GetComponents<MonoBehaviour>()).Where(c => c.GetType().Name == typeName).ElementAtOrDefault(index - 1);
+        Type singleton = typeof(GameStart).Assembly.GetType(typeName);
+        if (component == null && hash < 0 && singleton != null && singleton.GetProperty("Instance", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy) != null)
+        {
+            // A manager made on demand, as the game's own code reaches it.
+            component = (MonoBehaviour)singleton.GetProperty("Instance", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy).GetValue(null);
+        }
         if (component == null)
         {
             throw new ArgumentException("no active " + typeName + (hash >= 0 ? " #" + index : string.Empty));

@@ -29,16 +29,16 @@ public class AnalyticsManager : SingletonGameObject<AnalyticsManager>
 	}
 
 
-	private void EventEndlessGameplayFinished(bool isFailed)
+	private void EventEndlessGameplayFinished(bool isCompleted)
 	{
-		if (isFailed)
+		if (isCompleted)
 		{
 			// The fail and complete events carry the score from the moment the finish event fires.
-			GameAnalytics.NewProgressionEvent(GAProgressionStatus.Fail, "Level" + GameplayManager.Instance.EndlessModeLevel, GameplayManager.Instance.CurrentScore);
+			GameAnalytics.NewProgressionEvent(GAProgressionStatus.Complete, "Level" + GameplayManager.Instance.EndlessModeLevel, GameplayManager.Instance.CurrentScore);
 		}
 		else
 		{
-			GameAnalytics.NewProgressionEvent(GAProgressionStatus.Complete, "Level" + GameplayManager.Instance.EndlessModeLevel, GameplayManager.Instance.CurrentScore);
+			GameAnalytics.NewProgressionEvent(GAProgressionStatus.Fail, "Level" + GameplayManager.Instance.EndlessModeLevel, GameplayManager.Instance.CurrentScore);
 		}
 	}
 }

@@ -25,8 +25,31 @@ public class CrossPromoManager : SingletonGameObject<CrossPromoManager>
     [SerializeField]
     private int m_triesPerShow = 5;
 
+    /// <summary>
+    /// Picks a message by weight up to m_triesPerShow times, skipping one that was clicked or shown
+    /// less than InterstitialShowingDelayInMinutes ago, and shows the first that passes.
+    /// </summary>
     public bool TryShowCrossPromoMessage()
     {
+        var weightedSettings = new Dictionary<CrossPromoMessageSettings, int>();
+        foreach (CrossPromoMessageSettings settings in m_crossPromoMessagesSettings)
+        {
+            weightedSettings[settings] = settings.ShowingWeight;
+        }
+
+        for (int i = 0; i < m_triesPerShow && weightedSettings.Count > 0; i++)
+        {
+            CrossPromoMessage message = RandomUtils.GetRandomElementWeighted(weightedSettings).Message;
+            DateTime lastShownTime;
+            if (SingletonGameObject<PersistentDataManager>.Instance.GetValueWithDefault("CrossPromo_" + message.Type + "_Clicked", false) ||
+                (SingletonGameObject<PersistentDataManager>.Instance.TryGetValue(string.Format("CrossPromo_{0}_LastShownDate", message.Type), out lastShownTime) &&
+                 (DateTime.Now - lastShownTime).TotalMinutes < InterstitialShowingDelayInMinutes))
+            {
+                continue;
+            }
+            ShowMessage(message);
+            return true;
+        }
         return false;
     }
 

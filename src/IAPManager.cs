@@ -120,9 +120,9 @@ public class IAPManager : SingletonGameObject<IAPManager>, IStoreListener
     {
         var iapType = GetIapTypeFromProductId(purchaseEventArgs.purchasedProduct.definition.id);
 
-        if (!m_onSuccessPurchaseCallbacks.ContainsKey(iapType))
+        if (!m_onSuccessPurchaseCallbacks.ContainsKey(iapType) || m_onSuccessPurchaseCallbacks[iapType].Count == 0)
         {
-            //Purchases without registered callbacks (e.g. restored ones) still remove ads
+            //Purchases without registered callbacks (e.g. restored ones, or ones after an earlier failed try) still remove ads
             if (iapType == IAPType.RemoveAds)
             {
                 SingletonGameObject<AdsManager>.Instance.DisableAds();
