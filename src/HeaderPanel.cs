@@ -29,9 +29,16 @@ public class HeaderPanel : MonoBehaviour
     }
 
     /// <summary>
-    /// Money changes are received but the label is not updated here; it only refreshes on OnEnable.
+    /// Shows the new money and its signed change from the money shown before, and fades them in.
     /// </summary>
     private void OnMoneyChanged(int money)
     {
+        int change = money - int.Parse(m_moneyLabel.text);
+        m_moneyChangeText.text = (change > 0 ? "+" : string.Empty) + change;
+        m_moneyLabel.text = money.ToString();
+        foreach (UIFader fader in m_uiFaders)
+        {
+            fader.ForceFadeIn();
+        }
     }
 }

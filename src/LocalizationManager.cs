@@ -48,8 +48,8 @@ public class LocalizationManager : SingletonGameObject<LocalizationManager>, ILo
     }
 
     /// <summary>
-    /// Throws for unknown languages instead of falling back; the choice is not saved to persistent
-    /// data here.
+    /// Throws for unknown languages instead of falling back; the choice is saved, so Init reads it
+    /// on the next run.
     /// </summary>
     public void ChangeLanguage(string languageName)
     {
@@ -60,6 +60,7 @@ public class LocalizationManager : SingletonGameObject<LocalizationManager>, ILo
         }
         LoadLocalizedDictionary(newLanguage);
         CurrentLanguageName = newLanguage;
+        SingletonGameObject<PersistentDataManager>.Instance.SetValue("localization_selectedLanguage", CurrentLanguageName);
         EventLanguageChanged.SafeInvoke();
     }
 
