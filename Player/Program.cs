@@ -49,7 +49,7 @@ public static class Program
             }
         }
         // Lets a save that is due reach the disk before the program ends.
-        Engine.RunSeconds(1.1f);
+        Engine.RunSeconds(2);
         return 0;
     }
 

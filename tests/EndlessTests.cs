@@ -28,7 +28,7 @@ public class EndlessTests : GameTest
         Engine.RunSeconds(2);
         Assert.True(Gameplay.CurrentRing.transform.position.y < top);
 
-        Arrange(1, 0, 1, 2, 1, 2, 3, 2, 0);
+        Arrange(1, 0, 1, 2, 1, 2, 3, 2, 0, 3, 2);
         TapWhen(AllMatch);
         Assert.Equal(1, Gameplay.CurrentScore);
         Assert.Equal(1, Gameplay.CurrentPerfectMatchStreak);
@@ -45,7 +45,7 @@ public class EndlessTests : GameTest
         StartReturningPlayer();
         Gameplay.EndlessModeLevel = 3;
         StartEndless();
-        Arrange(0, 1, 2, 0, 0, 0, 3, 1, 2);
+        Arrange(0, 1, 2, 0, 0, 0, 3, 1, 2, 3, 1);
         TapWhen((ring, segments) => AllMatch(ring, segments) && segments.Count == 1);
         Assert.Equal(3 * 1 * 3, Gameplay.CurrentScore);
     }
@@ -55,13 +55,13 @@ public class EndlessTests : GameTest
     {
         StartReturningPlayer();
         StartEndless();
-        Arrange(0, 1, 0, 0, 0, 2, 3, 1, 2);
+        Arrange(0, 1, 0, 0, 0, 2, 3, 1, 2, 3, 1);
         TapWhen((ring, segments) => AllMatch(ring, segments) && segments.Count == 1);
         Assert.Equal(1, Gameplay.CurrentMoney);
         Assert.NotEqual(100, Gameplay.NextRing.Entity.Type);
 
-        RunUntil(() => Gameplay.Column.GetPlayableSegmentsCount() == 8 && Gameplay.CurrentRing != null && Gameplay.NextRing != null);
-        Arrange(0, 1, 0, 0, 0, 0, 2, 3, 1);
+        RunUntil(() => Gameplay.Column.GetPlayableSegmentsCount() == Gameplay.CurrentSegmentsOnScreenCount && Gameplay.CurrentRing != null && Gameplay.NextRing != null);
+        Arrange(0, 1, 0, 0, 0, 0, 2, 3, 1, 2, 3);
         TapWhen((ring, segments) => AllMatch(ring, segments) && segments.Count == 1);
         Assert.Equal(1 + 2, Gameplay.CurrentMoney);
         Assert.Equal(100, Gameplay.NextRing.Entity.Type);
@@ -72,12 +72,12 @@ public class EndlessTests : GameTest
     {
         StartReturningPlayer();
         StartEndless();
-        Arrange(0, 1, 2, 1, 3, 1, 2, 3, 0);
+        Arrange(0, 1, 2, 1, 3, 1, 2, 3, 0, 3, 2);
         Gameplay.RespawnCurrentRing(Gameplay.CurrentSkin.ComboRingEntity);
         TapWhen((ring, segments) => segments.Count == 1 && segments[0].Entity.Type == Gameplay.CurrentSkin.Entities[1].Type);
 
         Assert.Equal(3, Gameplay.CurrentScore);
-        Assert.Equal(5, Gameplay.Column.GetPlayableSegmentsCount());
+        Assert.Equal(7, Gameplay.Column.GetPlayableSegmentsCount());
         Engine.RunFrame();
         Assert.True(Time.timeScale < 1);
     }
@@ -87,7 +87,7 @@ public class EndlessTests : GameTest
     {
         StartReturningPlayer();
         StartEndless();
-        Arrange(0, 1, 0, 1, 2, 3, 1, 2, 3);
+        Arrange(0, 1, 0, 1, 2, 3, 1, 2, 3, 1, 2);
         TapWhen(AllMatch);
         Assert.Equal(1, Gameplay.CurrentPerfectMatchStreak);
         int pooledRings = FindAll<Ring>().Count;
@@ -104,7 +104,7 @@ public class EndlessTests : GameTest
     {
         StartReturningPlayer();
         StartEndless();
-        Arrange(0, 1, 2, 1, 3, 1, 2, 3, 1);
+        Arrange(0, 1, 2, 1, 3, 1, 2, 3, 1, 2, 3);
         TapWhen((ring, segments) => segments.Count > 0 && !segments.Exists(s => s.Entity.Type == ring.Entity.Type));
 
         Assert.Equal(GameState.ResultScreen, State);
@@ -167,7 +167,7 @@ public class EndlessTests : GameTest
     {
         StartReturningPlayer();
         StartEndless();
-        Arrange(0, 1, 0, 0, 0, 2, 3, 1, 2);
+        Arrange(0, 1, 0, 0, 0, 2, 3, 1, 2, 3, 1);
         TapWhen(AllMatch);
         TapWhen((ring, segments) => segments.Count > 0 && !segments.Exists(s => s.Entity.Type == ring.Entity.Type));
         int best = Gameplay.EndlessModeHighScore;

@@ -46,7 +46,8 @@ public abstract class GameTest : IDisposable
     /// <summary> The game as the player finds it after the app closed and opened again. </summary>
     protected void Restart()
     {
-        Engine.RunSeconds(1.1f);
+        // Saves reach the disk one second after the last change.
+        Engine.RunSeconds(2);
         Engine.Reset();
         Start();
     }
