@@ -580,6 +580,7 @@ public class GameplayManager : SingletonGameObject<GameplayManager>
         if (CurrentGameMode != GameMode.Endless)
         {
             m_wastedRings.Push(ring);
+            m_needToRecalculateLimitPlaneHeight = true;
         }
     }
 

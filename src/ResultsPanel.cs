@@ -77,6 +77,7 @@ public class ResultsPanel : MonoBehaviour
     {
         if (SingletonGameObject<GameplayManager>.Instance.CurrentGameMode == GameplayManager.GameMode.Challenge)
         {
+            SingletonGameObject<GameplayManager>.Instance.DeInitCurrentLevel();
             SingletonGameObject<MainManager>.Instance.GameState = GameState.LevelSelectionScreen;
         }
         else
