@@ -33,8 +33,9 @@ public class AnalyticsManager : SingletonGameObject<AnalyticsManager>
 	{
 		if (isCompleted)
 		{
-			// The fail and complete events carry the score from the moment the finish event fires.
-			GameAnalytics.NewProgressionEvent(GAProgressionStatus.Complete, "Level" + GameplayManager.Instance.EndlessModeLevel, GameplayManager.Instance.CurrentScore);
+			// The fail and complete events carry the score from the moment the finish event fires;
+			// a completed level has already raised the level number.
+			GameAnalytics.NewProgressionEvent(GAProgressionStatus.Complete, "Level" + (GameplayManager.Instance.EndlessModeLevel - 1), GameplayManager.Instance.CurrentScore);
 		}
 		else
 		{

@@ -1,0 +1,217 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+public class AdsTests : GameTest
+{
+    private const string ContinueButton = "UIManager/m_resultsPanel/m_endlessModeContinueForWatchingVideoButtonDummy";
+
+    [Fact]
+    public void AfterALossAVideoContinuesTheSameGameOnce()
+    {
+        StartReturningPlayer();
+        StartEndless();
+        Arrange(1, 0, 1, 2, 1, 2, 3, 2, 0);
+        TapWhen(AllMatch);
+        int score = Gameplay.CurrentScore;
+        LoseEndless();
+        Assert.True(Shown(ContinueButton));
+        int[] column = ColumnTypes();
+
+        Find<ResultsPanel>().OnWatchVideoButtonClick();
+        RunUntil(() => Find<UIRewardAfterVideoWatchedMessage>() != null, 1);
+        Find<UIRewardAfterVideoWatchedMessage>().OnCloseButtonClick();
+        Engine.RunFrame();
+        Assert.Equal(GameState.EndlessGameplay, State);
+        Assert.Equal(score, Gameplay.CurrentScore);
+        Assert.Equal(column, ColumnTypes());
+
+        LoseEndless();
+        Assert.False(Shown(ContinueButton));
+    }
+
+    [Fact]
+    public void TheContinueButtonComesOnlyAfterALossAndHidesWhenItsTimeRunsOut()
+    {
+        StartReturningPlayer();
+        StartEndless();
+        Gameplay.SegmentsLeftToSpawnInEndlessMode = 0;
+        Arrange(0, 0);
+        TapWhen(AllMatch);
+        Assert.Equal(GameState.ResultScreen, State);
+        Assert.False(Shown(ContinueButton));
+
+        Find<ResultsPanel>().OnExitButtonClick();
+        Engine.RunFrame();
+        LoseEndless();
+        Assert.True(Shown(ContinueButton));
+        Engine.RunSeconds(3.3f);
+        Assert.True(Shown(ContinueButton));
+        Engine.RunSeconds(0.2f);
+        Assert.False(Shown(ContinueButton));
+    }
+
+    [Fact]
+    public void TheResultsShowACrossPromoMessageWhosePlayNowOpensItsLinkAndIsNotPickedAgain()
+    {
+        StartReturningPlayer();
+        StartEndless();
+        LoseEndless();
+        CrossPromoMessage message = Find<CrossPromoMessage>();
+        UIMessageType type = message.Type;
+
+        message.OnPlayNowButtonClick();
+        Engine.RunFrame();
+        Assert.Null(Find<CrossPromoMessage>());
+        string game = type == UIMessageType.KnightsCrossPromoMessage ? "knights" : "cow";
+        Assert.Equal(new[] { "market://details?id=com.example." + game }, Application.OpenedURLs);
+
+        // Old enough to show again, and the other one just shown: only the click keeps it away.
+        UIMessageType other = type == UIMessageType.KnightsCrossPromoMessage ? UIMessageType.CowCrossPromoMessage : UIMessageType.KnightsCrossPromoMessage;
+        PersistentDataManager.Instance.SetValue("CrossPromo_" + type + "_LastShownDate", DateTime.Now.AddMinutes(-3));
+        PersistentDataManager.Instance.SetValue("CrossPromo_" + other + "_LastShownDate", DateTime.Now);
+        Assert.False(CrossPromoManager.Instance.TryShowCrossPromoMessage());
+    }
+
+    [Fact]
+    public void ACrossPromoMessageShownInTheLastTwoMinutesIsSkipped()
+    {
+        StartReturningPlayer();
+        PersistentDataManager data = PersistentDataManager.Instance;
+        data.SetValue("CrossPromo_KnightsCrossPromoMessage_LastShownDate", DateTime.Now.AddMinutes(-1.5));
+        data.SetValue("CrossPromo_CowCrossPromoMessage_LastShownDate", DateTime.Now.AddMinutes(-1.5));
+        Assert.False(CrossPromoManager.Instance.TryShowCrossPromoMessage());
+
+        data.SetValue("CrossPromo_KnightsCrossPromoMessage_LastShownDate", DateTime.Now.AddMinutes(-2.5));
+        Assert.True(CrossPromoManager.Instance.TryShowCrossPromoMessage());
+        Engine.RunFrame();
+        Assert.Equal(UIMessageType.KnightsCrossPromoMessage, Find<CrossPromoMessage>().Type);
+        Assert.False(CrossPromoManager.Instance.TryShowCrossPromoMessage());
+    }
+
+    [Fact]
+    public void WithNoCrossPromoMessageLeftTheResultsOfALevelFiveLossShowAnInterstitial()
+    {
+        StartReturningPlayer();
+        UseUpCrossPromo();
+        Gameplay.EndlessModeLevel = 5;
+        StartEndless();
+        LoseEndless();
+
+        Assert.Null(Find<CrossPromoMessage>());
+        Assert.True((DateTime.UtcNow - LastInterstitialClose).TotalSeconds < 10);
+    }
+
+    [Fact]
+    public void EndlessLevelsBelowFiveShowNoInterstitial()
+    {
+        StartReturningPlayer();
+        UseUpCrossPromo();
+        Gameplay.EndlessModeLevel = 4;
+        StartEndless();
+        LoseEndless();
+
+        Assert.Equal(DateTime.MinValue, LastInterstitialClose);
+        Assert.False(PersistentDataManager.Instance.ContainsKey("lastInterstitialShowDate"));
+    }
+
+    [Fact]
+    public void NoInterstitialWhileAdsAreRemovedOrNoneIsReady()
+    {
+        StartReturningPlayer();
+        PersistentDataManager data = PersistentDataManager.Instance;
+        data.SetValue("isAdsDisabledByPurchase", true);
+        Assert.False(TriesInterstitial());
+
+        data.SetValue("isAdsDisabledByPurchase", false);
+        Assert.True(TriesInterstitial());
+        // The first one is still up, so none is ready, though the saved date allows one.
+        data.SetValue("lastInterstitialShowDate", DateTime.Now.AddMinutes(-3));
+        Assert.False(TriesInterstitial());
+    }
+
+    [Fact]
+    public void AnInterstitialWaitsThirtySecondsAfterTheLastClosedAndTwoMinutesAfterTheSavedDate()
+    {
+        StartReturningPlayer();
+        Assert.True(TriesInterstitial());
+        Engine.RunSeconds(0.1f);
+
+        LastInterstitialClose = DateTime.UtcNow.AddSeconds(-25);
+        PersistentDataManager.Instance.SetValue("lastInterstitialShowDate", DateTime.Now.AddMinutes(-3));
+        Assert.False(TriesInterstitial());
+
+        LastInterstitialClose = DateTime.UtcNow.AddSeconds(-35);
+        PersistentDataManager.Instance.SetValue("lastInterstitialShowDate", DateTime.Now.AddMinutes(-1.5));
+        Assert.False(TriesInterstitial());
+
+        PersistentDataManager.Instance.SetValue("lastInterstitialShowDate", DateTime.Now.AddMinutes(-2.5));
+        Assert.True(TriesInterstitial());
+    }
+
+    [Fact]
+    public void TheBannerShowsOutsideGameplayAndHidesDuringIt()
+    {
+        StartReturningPlayer();
+        Engine.RunSeconds(0.2f);
+        Assert.True(AppLovin.IsBannerShown);
+
+        StartEndless();
+        Assert.False(AppLovin.IsBannerShown);
+        LoseEndless();
+        Assert.True(AppLovin.IsBannerShown);
+    }
+
+    [Fact]
+    public void OnceAdsAreRemovedNoBannerShows()
+    {
+        PersistentDataManager.Instance.SetValue("isAdsDisabledByPurchase", true);
+        StartReturningPlayer();
+        Engine.RunSeconds(0.2f);
+        Assert.False(AppLovin.IsBannerShown);
+
+        StartEndless();
+        LoseEndless();
+        Assert.False(AppLovin.IsBannerShown);
+    }
+
+    /// <summary> Loses the endless game by a miss, then waits out the results' cross-promo or interstitial try. </summary>
+    private void LoseEndless()
+    {
+        RunUntil(() => Gameplay.CurrentRing != null && !Gameplay.IsPaused);
+        Arrange(0, 1, 2, 1, 3, 1, 2, 3, 1);
+        TapWhen((ring, segments) => segments.Count > 0 && !segments.Exists(s => s.Entity.Type == ring.Entity.Type));
+        Assert.Equal(GameState.ResultScreen, State);
+        Engine.RunSeconds(0.6f);
+    }
+
+    private int[] ColumnTypes()
+    {
+        return Gameplay.Column.GetComponentsInChildren<ColumnSegment>().OrderBy(s => s.transform.position.y).Select(s => s.Entity.Type).ToArray();
+    }
+
+    private static void UseUpCrossPromo()
+    {
+        PersistentDataManager.Instance.SetValue("CrossPromo_KnightsCrossPromoMessage_Clicked", true);
+        PersistentDataManager.Instance.SetValue("CrossPromo_CowCrossPromoMessage_Clicked", true);
+    }
+
+    /// <summary> The results' interstitial try; true when it showed one (it saves the date then). </summary>
+    private static bool TriesInterstitial()
+    {
+        DateTime before = PersistentDataManager.Instance.GetValueWithDefault("lastInterstitialShowDate", DateTime.MinValue);
+        AdsManager.Instance.TryShowInterstitialIfAllowed();
+        return PersistentDataManager.Instance.GetValueWithDefault("lastInterstitialShowDate", DateTime.MinValue) != before;
+    }
+
+    private static readonly FieldInfo s_interstitialShownDate = typeof(AdsManager).GetField("m_interstitialShownDate", BindingFlags.NonPublic | BindingFlags.Instance);
+
+    /// <summary> When the last interstitial closed (UTC), as AdsManager keeps it. </summary>
+    private static DateTime LastInterstitialClose
+    {
+        get { return (DateTime)s_interstitialShownDate.GetValue(AdsManager.Instance); }
+        set { s_interstitialShownDate.SetValue(AdsManager.Instance, value); }
+    }
+}

@@ -1,0 +1,116 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using GameAnalyticsSDK;
+using GooglePlayGames;
+using UnityEngine;
+using Xunit;
+
+public class ServicesTests : GameTest
+{
+    [Fact]
+    public void EndlessLossesByAMissOrAFallReportNoScore()
+    {
+        // Endless never keeps wasted rings, so its overflow loss, the only one that reports, cannot happen.
+        StartReturningPlayer();
+        StartEndless();
+        LoseEndless();
+        Find<ResultsPanel>().OnExitButtonClick();
+        RunUntil(() => State == GameState.ResultScreen, 15);
+
+        Assert.Empty(PlayGamesPlatform.ReportedScores);
+    }
+
+    [Fact]
+    public void ShowLeaderboardSignsInAndShowsTheBoards()
+    {
+        StartReturningPlayer();
+        TextWriter console = Console.Out;
+        var output = new StringWriter();
+        Console.SetOut(output);
+        Debug.Quiet = false;
+        try
+        {
+            GameCenterManager.Instance.ReportScore(7);
+            GameCenterManager.Instance.ShowLeaderboard();
+        }
+        finally
+        {
+            Debug.Quiet = true;
+            Console.SetOut(console);
+        }
+
+        Assert.True(Social.localUser.authenticated);
+        Assert.Contains("YOUR_ENDLESS_MODE_LEADERBOARD_ID: 7", output.ToString());
+    }
+
+    [Fact]
+    public void AGameSendsStartACompletedLevelCompleteAndALossFail()
+    {
+        StartReturningPlayer();
+        Engine.RunSeconds(0.2f);
+        StartEndless();
+        Gameplay.SegmentsLeftToSpawnInEndlessMode = 0;
+        Arrange(0, 0);
+        TapWhen(AllMatch);
+        int completedScore = Gameplay.CurrentScore;
+        Find<ResultsPanel>().OnExitButtonClick();
+        Engine.RunFrame();
+        TapAnyMatch();
+        LoseEndless();
+
+        List<GameAnalytics.ProgressionEvent> events = GameAnalytics.ProgressionEvents;
+        Assert.Equal(new[] { GAProgressionStatus.Start, GAProgressionStatus.Complete, GAProgressionStatus.Start, GAProgressionStatus.Fail }, events.Select(e => e.Status));
+        Assert.Equal(new int?[] { null, completedScore, null, Gameplay.CurrentScore }, events.Select(e => e.Score));
+        Assert.Equal(new[] { "Level1", "Level1", "Level2", "Level2" }, events.Select(e => e.Progression01));
+        Assert.True(Gameplay.CurrentScore > completedScore);
+    }
+
+    [Fact]
+    public void ShareScreenshotWritesTheCaptureAndStartsTheShareChooser()
+    {
+        StartReturningPlayer();
+        SharingManager.Instance.ShareScreenshot();
+        RunUntil(() => AndroidJavaObject.LastStartedChooser != null, 3);
+
+        string screenshot = Path.Combine(DataPath, "screenshot.png");
+        Assert.True(File.Exists(screenshot));
+        AndroidJavaObject chooser = AndroidJavaObject.LastStartedChooser;
+        Assert.Equal("android.intent.action.CHOOSER", chooser.Action);
+        var intent = (AndroidJavaObject)chooser.Extras["android.intent.extra.INTENT"];
+        Assert.Equal("android.intent.action.SEND", intent.Action);
+        Assert.Equal("image/png", intent.Type);
+        Assert.Equal("file://" + screenshot, ((AndroidJavaObject)intent.Extras["android.intent.extra.STREAM"]).Uri);
+        Assert.StartsWith("Can you beat my score?", (string)intent.Extras["android.intent.extra.TEXT"]);
+        Assert.Null(Find<UILockScreen>());
+    }
+
+    [Fact]
+    public void ASecondShareWhileOneRunsIsIgnoredAndOneAfterItIsNot()
+    {
+        StartReturningPlayer();
+        SharingManager.Instance.ShareScreenshot();
+        Engine.RunFrame();
+        SharingManager.Instance.ShareScreenshot();
+        Engine.RunFrame();
+        Assert.Single(FindAll<UILockScreen>());
+        RunUntil(() => AndroidJavaObject.LastStartedChooser != null, 3);
+
+        AndroidJavaObject.LastStartedChooser = null;
+        Engine.RunSeconds(2);
+        Assert.Null(AndroidJavaObject.LastStartedChooser);
+
+        SharingManager.Instance.ShareScreenshot();
+        RunUntil(() => AndroidJavaObject.LastStartedChooser != null, 3);
+    }
+
+    /// <summary> Loses the endless game by a miss. </summary>
+    private void LoseEndless()
+    {
+        RunUntil(() => Gameplay.CurrentRing != null && !Gameplay.IsPaused);
+        Arrange(0, 1, 2, 1, 3, 1, 2, 3, 1);
+        TapWhen((ring, segments) => segments.Count > 0 && !segments.Exists(s => s.Entity.Type == ring.Entity.Type));
+        Assert.Equal(GameState.ResultScreen, State);
+    }
+}
