@@ -177,16 +177,6 @@ public class AdsTests : GameTest
         Assert.False(AppLovin.IsBannerShown);
     }
 
-    /// <summary> Loses the endless game by a miss, then waits out the results' cross-promo or interstitial try. </summary>
-    private void LoseEndless()
-    {
-        RunUntil(() => Gameplay.CurrentRing != null && !Gameplay.IsPaused);
-        Arrange(0, 1, 2, 1, 3, 1, 2, 3, 1);
-        TapWhen((ring, segments) => segments.Count > 0 && !segments.Exists(s => s.Entity.Type == ring.Entity.Type));
-        Assert.Equal(GameState.ResultScreen, State);
-        Engine.RunSeconds(0.6f);
-    }
-
     private int[] ColumnTypes()
     {
         return Gameplay.Column.GetComponentsInChildren<ColumnSegment>().OrderBy(s => s.transform.position.y).Select(s => s.Entity.Type).ToArray();

@@ -182,6 +182,16 @@ public abstract class GameTest : IDisposable
         Gameplay.RespawnCurrentRing(entities[ring]);
     }
 
+    /// <summary> Loses an endless game by a miss, and lets the results settle. </summary>
+    protected void LoseEndless()
+    {
+        RunUntil(() => Gameplay.CurrentRing != null && !Gameplay.IsPaused);
+        Arrange(0, 1, 2, 1, 3, 1, 2, 3, 1);
+        TapWhen((ring, segments) => segments.Count > 0 && !segments.Exists(s => s.Entity.Type == ring.Entity.Type));
+        Assert.Equal(GameState.ResultScreen, State);
+        Engine.RunSeconds(0.6f);
+    }
+
     protected void StartEndless()
     {
         Find<MainMenuPanel>().OnStartButtonClick();

@@ -104,13 +104,4 @@ public class ServicesTests : GameTest
         SharingManager.Instance.ShareScreenshot();
         RunUntil(() => AndroidJavaObject.LastStartedChooser != null, 3);
     }
-
-    /// <summary> Loses the endless game by a miss. </summary>
-    private void LoseEndless()
-    {
-        RunUntil(() => Gameplay.CurrentRing != null && !Gameplay.IsPaused);
-        Arrange(0, 1, 2, 1, 3, 1, 2, 3, 1);
-        TapWhen((ring, segments) => segments.Count > 0 && !segments.Exists(s => s.Entity.Type == ring.Entity.Type));
-        Assert.Equal(GameState.ResultScreen, State);
-    }
 }
