@@ -37,9 +37,7 @@ public class AdsTests : GameTest
     {
         StartReturningPlayer();
         StartEndless();
-        Gameplay.SegmentsLeftToSpawnInEndlessMode = 0;
-        Arrange(0, 0);
-        TapWhen(AllMatch);
+        CompleteEndlessLevel();
         Assert.Equal(GameState.ResultScreen, State);
         Assert.False(Shown(ContinueButton));
 

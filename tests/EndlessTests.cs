@@ -128,9 +128,7 @@ public class EndlessTests : GameTest
     {
         StartReturningPlayer();
         StartEndless();
-        Gameplay.SegmentsLeftToSpawnInEndlessMode = 0;
-        Arrange(0, 0);
-        TapWhen(AllMatch);
+        CompleteEndlessLevel();
 
         Assert.Equal(GameState.ResultScreen, State);
         Assert.Equal(2, Gameplay.EndlessModeLevel);

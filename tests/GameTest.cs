@@ -192,6 +192,14 @@ public abstract class GameTest : IDisposable
         Engine.RunSeconds(0.6f);
     }
 
+    /// <summary> Completes the endless level: the column is down to one matching segment and nothing is left to spawn. </summary>
+    protected void CompleteEndlessLevel()
+    {
+        Gameplay.SegmentsLeftToSpawnInEndlessMode = 0;
+        Arrange(0, 0);
+        TapWhen(AllMatch);
+    }
+
     protected void StartEndless()
     {
         Find<MainMenuPanel>().OnStartButtonClick();

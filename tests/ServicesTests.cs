@@ -51,9 +51,7 @@ public class ServicesTests : GameTest
         StartReturningPlayer();
         Engine.RunSeconds(0.2f);
         StartEndless();
-        Gameplay.SegmentsLeftToSpawnInEndlessMode = 0;
-        Arrange(0, 0);
-        TapWhen(AllMatch);
+        CompleteEndlessLevel();
         int completedScore = Gameplay.CurrentScore;
         Find<ResultsPanel>().OnExitButtonClick();
         Engine.RunFrame();

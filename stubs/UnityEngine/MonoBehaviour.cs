@@ -41,11 +41,6 @@ namespace UnityEngine
             }
             m_coroutines.Clear();
         }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
-        }
     }
 
     public class YieldInstruction
@@ -74,10 +69,6 @@ namespace UnityEngine
     }
 
     public sealed class WaitForFixedUpdate : YieldInstruction
-    {
-    }
-
-    public sealed class WaitForEndOfFrame : YieldInstruction
     {
     }
 

@@ -55,11 +55,6 @@ namespace UnityEngine
             }
         }
 
-        public static void Destroy(Object obj, float delay)
-        {
-            Destroy(obj);
-        }
-
         public static void DontDestroyOnLoad(Object target)
         {
         }
@@ -67,14 +62,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original) where T : Object
         {
             return (T)Cloner.Clone(original);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            T clone = Instantiate(original);
-            Transform transform = clone is GameObject ? ((GameObject)(Object)clone).transform : ((Component)(Object)clone).transform;
-            transform.SetParent(parent, false);
-            return clone;
         }
     }
 #pragma warning restore 660, 661

@@ -98,11 +98,6 @@ namespace UnityEngine
         public static Touch[] touches { get { return (Touch[])s_touches.Clone(); } }
         public static Vector3 mousePosition { get { return Vector3.zero; } }
 
-        public static Touch GetTouch(int index)
-        {
-            return s_touches[index];
-        }
-
         public static bool GetMouseButton(int button) { return false; }
         public static bool GetMouseButtonDown(int button) { return false; }
         public static bool GetMouseButtonUp(int button) { return false; }

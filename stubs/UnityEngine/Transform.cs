@@ -49,12 +49,6 @@ namespace UnityEngine
             set { rotation = Quaternion.Euler(value); }
         }
 
-        public Vector3 up { get { return rotation * Vector3.up; } }
-
-        public Vector3 forward { get { return rotation * Vector3.forward; } }
-
-        public Vector3 right { get { return rotation * Vector3.right; } }
-
         public Transform parent
         {
             get { return m_parent; }
