@@ -48,8 +48,7 @@ public static class Program
                 Console.WriteLine("! " + inner.GetType().Name + ": " + inner.Message);
             }
         }
-        // Lets a save that is due reach the disk before the program ends.
-        Engine.RunSeconds(2);
+        Engine.Quit();
         return 0;
     }
 

@@ -31,6 +31,10 @@ public class AnalyticsManager : SingletonGameObject<AnalyticsManager>
 
 	private void EventEndlessGameplayFinished(bool isCompleted)
 	{
+		if (GameplayManager.Instance.CurrentGameMode != GameplayManager.GameMode.Endless)
+		{
+			return;
+		}
 		if (isCompleted)
 		{
 			// The fail and complete events carry the score from the moment the finish event fires;

@@ -537,6 +537,7 @@ public class GameplayManager : SingletonGameObject<GameplayManager>
                     // left in place so a continuation can return it to the pool.
                     if (CurrentGameMode == GameMode.Endless)
                     {
+                        SingletonGameObject<GameCenterManager>.Instance.ReportScore(CurrentScore);
                         SaveGameState();
                         SingletonGameObject<MainManager>.Instance.GameState = GameState.ResultScreen;
                         IsPaused = true;
@@ -971,6 +972,7 @@ public class GameplayManager : SingletonGameObject<GameplayManager>
             // Touching no matching segment loses an endless game at once; the ring stays current.
             if (CurrentGameMode == GameMode.Endless)
             {
+                SingletonGameObject<GameCenterManager>.Instance.ReportScore(CurrentScore);
                 SaveGameState();
                 SingletonGameObject<MainManager>.Instance.GameState = GameState.ResultScreen;
                 IsPaused = true;
@@ -1155,8 +1157,6 @@ public class GameplayManager : SingletonGameObject<GameplayManager>
         {
             if (CurrentGameMode == GameMode.Endless)
             {
-                // Only this overflow loss reports a score; endless losses in Update and on a
-                // missed tap do not.
                 SingletonGameObject<GameCenterManager>.Instance.ReportScore(CurrentScore);
             }
             else if (CurrentGameMode == GameMode.Hard)

@@ -73,6 +73,7 @@ public class PausePanel : MonoBehaviour
 
     public void OnExitButtonClick()
     {
+        SingletonGameObject<GameplayManager>.Instance.SaveGameState();
         if (SingletonGameObject<GameplayManager>.Instance.CurrentGameMode == GameplayManager.GameMode.Challenge)
         {
             SingletonGameObject<GameplayManager>.Instance.DeInitCurrentLevel();

@@ -91,6 +91,7 @@ public class PersistentDataManager : SingletonGameObject<PersistentDataManager>
     {
         if (m_saveToDiskTriggered)
         {
+            SaveData();
             m_saveToDiskTriggered = false;
         }
 

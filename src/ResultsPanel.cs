@@ -54,7 +54,8 @@ public class ResultsPanel : MonoBehaviour
 
         m_endlessModeLevelPassedLabel.gameObject.SetActive(SingletonGameObject<GameplayManager>.Instance.IsLastLevelCompletedSuccessfully);
         m_endlessModeLevelFailedLabel.gameObject.SetActive(!SingletonGameObject<GameplayManager>.Instance.IsLastLevelCompletedSuccessfully);
-        bool displayContinueButton = !SingletonGameObject<GameplayManager>.Instance.IsLastLevelCompletedSuccessfully &&
+        bool displayContinueButton = SingletonGameObject<GameplayManager>.Instance.CurrentGameMode == GameplayManager.GameMode.Endless &&
+                                     !SingletonGameObject<GameplayManager>.Instance.IsLastLevelCompletedSuccessfully &&
                                      SingletonGameObject<GameplayManager>.Instance.IsContinuationAvailable &&
                                      SingletonGameObject<AdsManager>.Instance.AreAdsReadyToBeShown(AdsManager.AdType.RewardedVideo);
         m_endlessModeContinueForWatchingVideoButtonDummy.SetActive(displayContinueButton);

@@ -46,9 +46,8 @@ public abstract class GameTest : IDisposable
     /// <summary> The game as the player finds it after the app closed and opened again. </summary>
     protected void Restart()
     {
-        // Saves reach the disk one second after the last change.
-        Engine.RunSeconds(2);
-        Engine.Reset();
+        // Quitting writes a save that is still due.
+        Engine.Quit();
         Start();
     }
 

@@ -5,9 +5,19 @@ using Xunit;
 public class HardModeTests : GameTest
 {
     [Fact]
-    public void HardModeStartsWithItsSettingsAndTheSelectedSkinAndAnOverflowLossReportsTheHardHighScore()
+    public void HardModeStartsWithItsSettingsAndTheSelectedSkinAndAnOverflowLossReportsTheHardHighScoreOnly()
     {
         StartReturningPlayer();
+        StartEndless();
+        LoseEndless();
+        Find<ResultsPanel>().OnExitButtonClick();
+        RunUntil(() => !Gameplay.IsPaused);
+        Find<GameplayPanel>().OnPauseButtonClick();
+        Engine.RunFrame();
+        Find<PausePanel>().OnExitButtonClick();
+        Engine.RunFrame();
+        int analyticsEvents = GameAnalyticsSDK.GameAnalytics.ProgressionEvents.Count;
+
         Gameplay.CurrentSkinId = 2;
         Find<MainMenuPanel>().OnHardModeButtonClick();
         Engine.RunFrame();
@@ -33,6 +43,9 @@ public class HardModeTests : GameTest
         Assert.Equal(1, Gameplay.HardModeHighScore);
         Assert.Equal(2, Gameplay.EndlessModeHighScore);
         Assert.Equal(new long[] { 1 }, GooglePlayGames.PlayGamesPlatform.ReportedScores["YOUR_HARD_MODE_LEADERBOARD_ID"]);
-        Assert.False(GooglePlayGames.PlayGamesPlatform.ReportedScores.ContainsKey("YOUR_ENDLESS_MODE_LEADERBOARD_ID"));
+        Assert.Equal(new long[] { 0 }, GooglePlayGames.PlayGamesPlatform.ReportedScores["YOUR_ENDLESS_MODE_LEADERBOARD_ID"]);
+        // No endless analytics event and no endless continue after a hard loss.
+        Assert.Equal(analyticsEvents, GameAnalyticsSDK.GameAnalytics.ProgressionEvents.Count);
+        Assert.False(Shown("UIManager/m_resultsPanel/m_endlessModeContinueForWatchingVideoButtonDummy"));
     }
 }

@@ -31,10 +31,15 @@ public class PauseTests : GameTest
         Assert.Equal(GameplayManager.GameMode.Endless, Gameplay.CurrentGameMode);
         Assert.Equal(0, Gameplay.CurrentScore);
 
+        Match(3);
+        int best = Gameplay.EndlessModeHighScore;
+        Assert.True(best > 2);
         Pause();
         Find<PausePanel>().OnExitButtonClick();
         Engine.RunFrame();
         Assert.Equal(GameState.MainMenu, State);
+        Restart();
+        Assert.Equal(best, Gameplay.EndlessModeHighScore);
     }
 
     [Fact]

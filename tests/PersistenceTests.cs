@@ -22,11 +22,13 @@ public class PersistenceTests : GameTest
         Assert.False(File.Exists(file));
         Engine.RunSeconds(0.6f);
         Assert.True(File.Exists(file));
+        data.SetValue("int", 43);
 
+        // A change less than the delay before quitting is written as the game quits.
         Restart();
         PersistentDataManager loaded = PersistentDataManager.Instance;
         Assert.NotSame(data, loaded);
-        Assert.Equal(42, loaded.GetValue<int>("int"));
+        Assert.Equal(43, loaded.GetValue<int>("int"));
         Assert.True(loaded.GetValue<bool>("bool"));
         Assert.Equal("text", loaded.GetValue<string>("string"));
         Assert.Equal(new List<int> { 1, 2, 3 }, loaded.GetValue<List<int>>("list"));

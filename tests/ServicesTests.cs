@@ -10,16 +10,18 @@ using Xunit;
 public class ServicesTests : GameTest
 {
     [Fact]
-    public void EndlessLossesByAMissOrAFallReportNoScore()
+    public void EndlessLossesByAMissOrAFallReportTheScore()
     {
-        // Endless never keeps wasted rings, so its overflow loss, the only one that reports, cannot happen.
         StartReturningPlayer();
         StartEndless();
+        TapAnyMatch();
+        int scoreAtMiss = Gameplay.CurrentScore;
         LoseEndless();
         Find<ResultsPanel>().OnExitButtonClick();
         RunUntil(() => State == GameState.ResultScreen, 15);
 
-        Assert.Empty(PlayGamesPlatform.ReportedScores);
+        Assert.True(scoreAtMiss > 0);
+        Assert.Equal(new long[] { scoreAtMiss, 0 }, PlayGamesPlatform.ReportedScores["YOUR_ENDLESS_MODE_LEADERBOARD_ID"]);
     }
 
     [Fact]

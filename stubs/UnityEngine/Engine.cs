@@ -145,6 +145,28 @@ namespace UnityEngine
             AudioListener.volume = 1;
         }
 
+        /// <summary> Ends the game as Unity does on quit: OnDisable for every enabled behaviour, then OnDestroy for every awoken one, then a fresh start. </summary>
+        public static void Quit()
+        {
+            MonoBehaviour[] behaviours = s_behaviours.ToArray();
+            foreach (MonoBehaviour behaviour in behaviours)
+            {
+                if (!behaviour.m_destroyed && behaviour.m_awoken && behaviour.isActiveAndEnabled)
+                {
+                    Invoke(behaviour, "OnDisable", null);
+                }
+            }
+            foreach (MonoBehaviour behaviour in behaviours)
+            {
+                behaviour.StopAllCoroutines();
+                if (!behaviour.m_destroyed && behaviour.m_awoken)
+                {
+                    Invoke(behaviour, "OnDestroy", null);
+                }
+            }
+            Reset();
+        }
+
         internal static void QueueDestroy(Object obj)
         {
             if (!s_pendingDestroy.Contains(obj))
