@@ -37,21 +37,15 @@ public class TutorialManager : MonoBehaviour {
     private ColumnSegment m_stage3Segment;
 
     private void Start() {
-        // A high score above 1 means the player has played before, so the tutorial removes itself
-        // before it locks input.
+        // A high score above 1 means the player has played before, so the tutorial removes itself.
         if (SingletonGameObject<GameplayManager>.Instance.EndlessModeHighScore > 1) {
             Destroy(gameObject);
-            return;
         }
-        m_currentStage = Stage.SingleMatch;
-        // Input stays locked until the first stage screen is shown; otherwise the player could tap
-        // the ring past the scripted segment.
-        SetPlayerInputEnabled(false);
     }
 
     private void Update() {
-        // The stage segments are only assigned by RespawnLevelAsTutorial, which runs on entering
-        // EndlessGameplay, so nothing is checked before that state.
+        // The stage segments are only assigned by RespawnLevelAsTutorial, which runs when an
+        // endless game starts, so nothing is checked before EndlessGameplay.
         if (SingletonGameObject<MainManager>.Instance.GameState != GameState.EndlessGameplay ||
             SingletonGameObject<GameplayManager>.Instance.CurrentRing == null) {
             return;
@@ -157,12 +151,21 @@ public class TutorialManager : MonoBehaviour {
     #region Gameplay Handling
 
     private void OnGameStateChanged(GameState state) {
-        if (state == GameState.EndlessGameplay) {
+        // The column is built when the endless game starts, not when it resumes from a pause.
+        if (state == GameState.StartEndlessGame) {
             RespawnLevelAsTutorial();
+        } else if (state == GameState.MainMenu) {
+            // The tutorial's game was left: other modes take taps.
+            SetPlayerInputEnabled(true);
         }
     }
 
     private void RespawnLevelAsTutorial() {
+        m_currentStage = Stage.SingleMatch;
+        // Input stays locked until the first stage screen is shown; otherwise the player could tap
+        // the ring past the scripted segment.
+        SetPlayerInputEnabled(false);
+
         // This needs at least three entities in the current skin, since indexes 0 to 2 are used
         // below.
         List<Entity> possibleEntities = SingletonGameObject<GameplayManager>.Instance.CurrentSkin.Entities;

@@ -55,6 +55,61 @@ public class TutorialTests : GameTest
         Assert.NotEqual(Scripted, ColumnTypes());
     }
 
+    [Fact]
+    public void ANewPlayersHardGamesTakeTapsBeforeAndAfterTheTutorialsEndlessGame()
+    {
+        Start();
+        PlayHardGameAndExit();
+        StartEndless();
+        Assert.Equal(Scripted, ColumnTypes());
+        Assert.False(InputManager.Instance.IsInputHandlingEnabled);
+        PauseAndExit();
+        PlayHardGameAndExit();
+    }
+
+    [Fact]
+    public void PauseAndResumeInTheTutorialKeepItsColumnAndItsNextStage()
+    {
+        Start();
+        TutorialManager tutorial = Find<TutorialManager>();
+        StartEndless();
+        RunUntil(() => Shown("TutorialManager/m_stage1Screen"));
+        tutorial.OnStage1ScreenTap();
+        Engine.RunSeconds(0.5f);
+        int[] column = ColumnTypes();
+
+        Find<GameplayPanel>().OnPauseButtonClick();
+        Engine.RunFrame();
+        Find<PausePanel>().OnResumeButtonClick();
+        Engine.RunFrame();
+        Assert.Equal(column, ColumnTypes());
+        RunUntil(() => Shown("TutorialManager/m_stage2Screen"));
+        int score = Gameplay.CurrentScore;
+        tutorial.OnStage2ScreenTap();
+        Engine.RunFrame();
+        Assert.True(Gameplay.CurrentScore > score + 1);
+    }
+
+    private void PlayHardGameAndExit()
+    {
+        Find<MainMenuPanel>().OnHardModeButtonClick();
+        Engine.RunFrame();
+        RunUntil(() => Gameplay.CurrentRing != null && Gameplay.CurrentRing.transform.position.y > 10);
+        Arrange(0, 1, 2, 3, 1, 2, 3, 1, 0);
+        TapWhen(AllMatch);
+        Assert.Equal(1, Gameplay.CurrentScore);
+        PauseAndExit();
+    }
+
+    private void PauseAndExit()
+    {
+        RunUntil(() => !Gameplay.IsPaused);
+        Find<GameplayPanel>().OnPauseButtonClick();
+        Engine.RunFrame();
+        Find<PausePanel>().OnExitButtonClick();
+        Engine.RunFrame();
+    }
+
     private int[] ColumnTypes()
     {
         return Gameplay.Column.GetComponentsInChildren<ColumnSegment>().OrderBy(s => s.transform.position.y).Select(s => s.Entity.Type).ToArray();
