@@ -71,11 +71,15 @@ public static class Program
             case "type":
                 FindObject(parts[1]).GetComponent<InputField>().text = parts.Length > 2 ? parts[2] : string.Empty;
                 break;
+            case "key":
+                Engine.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), parts[1]));
+                Engine.RunFrame();
+                break;
             case "show":
                 Show();
                 break;
             default:
-                Console.WriteLine("Commands: tap | click Type[#N].Method [arg] | type PATH TEXT | wait SECONDS | show");
+                Console.WriteLine("Commands: tap | key NAME | click Type[#N].Method [arg] | type PATH TEXT | wait SECONDS | show");
                 break;
         }
     }
@@ -154,8 +158,15 @@ public static class Program
         foreach (GameObject go in ActiveObjects().Where(IsUserInterface))
         {
             Text text = go.GetComponent<Text>();
-            Console.WriteLine("  " + Path(go) + (text != null && text.text.Length > 0 ? ": \"" + text.text.Replace("\n", " | ") + "\"" : string.Empty));
+            Slider slider = go.GetComponent<Slider>();
+            Image image = go.GetComponent<Image>();
+            Console.WriteLine("  " + Path(go)
+                + (slider != null ? string.Format(CultureInfo.InvariantCulture, " (value {0:F2})", slider.value) : string.Empty)
+                + (image != null ? string.Format(CultureInfo.InvariantCulture, " (fill {0:F2})", image.fillAmount) : string.Empty)
+                + (text != null && text.text.Length > 0 ? ": \"" + text.text.Replace("\n", " | ") + "\"" + (text.color.a == 0 ? " (faded)" : string.Empty) : string.Empty));
         }
+        Material floor = (Material)typeof(SceneManager).GetField("m_floorMaterial", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(SceneManager.Instance);
+        Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "floor colour ({0:F2}, {1:F2}, {2:F2}), camera at ({3:F2}, {4:F2}, {5:F2})", floor.color.r, floor.color.g, floor.color.b, Camera.main.transform.position.x, Camera.main.transform.position.y, Camera.main.transform.position.z));
         if (gameplay.Column != null)
         {
             Console.WriteLine("column, bottom to top:");

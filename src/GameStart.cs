@@ -41,8 +41,12 @@ public static class GameStart
             Engine.RegisterResource("Prefabs/UI/LockScreen", CreatePrefab("Prefabs/UI/LockScreen", "LockScreen", typeof(UILockScreen)).gameObject);
             Engine.RegisterResource("Prefabs/UI/LoadingSpinBar", CreatePrefab("Prefabs/UI/LoadingSpinBar", "LoadingSpinBar", typeof(UILoadingSpinBar)).gameObject);
 
-            GameObject camera = CreateInactive("Main Camera", null, typeof(Camera), typeof(LerpMovementCameraBehaviour), typeof(CameraShakeBehaviour));
+            // The shake moves the camera's local position under the rig that the movement moves.
+            GameObject rig = CreateInactive("Camera Rig", null, typeof(LerpMovementCameraBehaviour));
+            GameObject camera = CreateInactive("Main Camera", rig.transform, typeof(Camera), typeof(CameraShakeBehaviour));
+            camera.SetActive(true);
             camera.tag = "MainCamera";
+            s_shared.AddRange(rig.GetComponents<Component>());
             s_shared.AddRange(camera.GetComponents<Component>());
 
             var canvas = new GameObject("Canvas", typeof(RectTransform));
@@ -51,7 +55,7 @@ public static class GameStart
                 CreateObject(typeof(SettingsManager), null),
                 CreateObject(typeof(AudioManager), null),
                 CreateObject(typeof(GameplayManager), null),
-                camera,
+                rig,
                 CreateObject(typeof(SceneManager), null),
                 CreateObject(typeof(CrossPromoManager), null),
                 CreateObject(typeof(UIManager), canvas.transform),
@@ -155,9 +159,21 @@ public static class GameStart
                     {
                         elementType = typeof(GameStart).Assembly.GetType(concreteType.GetString());
                     }
-                    for (int i = 0; i < meta.GetProperty("$count").GetInt32(); i++)
+                    JsonElement owners;
+                    if (meta.TryGetProperty("$on", out owners))
                     {
-                        list.Add(null);
+                        // Each element sits on the object of a field filled before this one.
+                        foreach (JsonElement ownerField in owners.EnumerateArray())
+                        {
+                            list.Add(((Component)target.GetType().GetField(ownerField.GetString(), BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target)).gameObject.AddComponent(elementType));
+                        }
+                    }
+                    else
+                    {
+                        for (int i = 0; i < meta.GetProperty("$count").GetInt32(); i++)
+                        {
+                            list.Add(null);
+                        }
                     }
                 }
                 for (int i = 0; i < list.Count; i++)

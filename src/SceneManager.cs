@@ -16,6 +16,9 @@ public class SceneManager : SingletonGameObject<SceneManager>
     [SerializeField] private LerpMovementCameraBehaviour m_cameraMovementBehaviour;
     [SerializeField] private CameraShakeBehaviour m_cameraShakeBehaviour;
 
+    /// <summary> Camera shake intensity for each segment of a combo. </summary>
+    [SerializeField] private float m_comboShakeIntensityPerSegment;
+
     private Coroutine m_currentFogColorTransitionCoroutine;
     private Coroutine m_currentFloorColorTransitionCoroutine;
 
@@ -105,6 +108,7 @@ public class SceneManager : SingletonGameObject<SceneManager>
     /// <summary> Handles on combo performed. </summary>
     private void OnComboPerformed(int comboElementsCount)
     {
+        m_cameraShakeBehaviour.Shake(m_comboShakeIntensityPerSegment * comboElementsCount);
     }
     
     /// <summary> Does another chameleon thing. </summary>

@@ -178,6 +178,22 @@ public class EndlessTests : GameTest
     }
 
     [Fact]
+    public void AComboShakesTheCameraUnderItsRigAndItComesBackToRest()
+    {
+        StartReturningPlayer();
+        StartEndless();
+        Transform camera = Camera.main.transform;
+        Assert.Equal(Find<LerpMovementCameraBehaviour>().transform, camera.parent);
+        Arrange(0, 1, 2, 3, 1, 2, 0, 0, 0);
+        TapWhen(AllMatch);
+        Engine.RunFrame();
+        Assert.NotEqual(Vector3.zero, camera.localPosition);
+
+        Engine.RunSeconds(2);
+        Assert.Equal(Vector3.zero, camera.localPosition);
+    }
+
+    [Fact]
     public void TheFloorColourAndTheCameraChangeEveryPeriod()
     {
         StartReturningPlayer();

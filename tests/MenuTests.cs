@@ -28,19 +28,21 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void TheHeaderShowsTheMoneyAndFadesInItsSignedChange()
+    public void TheHeaderShowsTheMoneyAndItsSignedChangeFadesInAndOut()
     {
         PersistentDataManager.Instance.SetValue("CurrentMoney", 5);
         StartReturningPlayer();
         Assert.Equal("5", Text("HeaderPanel/m_moneyLabel"));
-        Text fader = Ui("HeaderPanel/m_uiFaders[0]").GetComponent<Text>();
-        Assert.Equal(0, fader.color.a);
+        Text change = Ui("HeaderPanel/m_moneyChangeText").GetComponent<Text>();
+        Assert.Equal(0, change.color.a);
 
         Gameplay.CurrentMoney = 8;
         Assert.Equal("8", Text("HeaderPanel/m_moneyLabel"));
-        Assert.Equal("+3", Text("HeaderPanel/m_moneyChangeText"));
+        Assert.Equal("+3", change.text);
         Engine.RunSeconds(0.3f);
-        Assert.Equal(1, fader.color.a);
+        Assert.Equal(1, change.color.a);
+        Engine.RunSeconds(2);
+        Assert.Equal(0, change.color.a);
     }
 
     [Fact]

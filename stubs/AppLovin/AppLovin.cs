@@ -52,6 +52,7 @@ public static class AppLovin
     {
         if (s_interstitialPreloaded)
         {
+            Debug.Log("AppLovin: interstitial shown");
             s_interstitialPreloaded = false;
             SendLater("DISPLAYEDINTER", 1);
             SendLater("HIDDENINTER", 2);
@@ -66,6 +67,7 @@ public static class AppLovin
     {
         if (s_rewardedLoaded)
         {
+            Debug.Log("AppLovin: rewarded video shown");
             s_rewardedLoaded = false;
             SendLater("DISPLAYEDREWARDED", 1);
             SendLater("REWARDAPPROVEDINFO", 2);
@@ -79,11 +81,19 @@ public static class AppLovin
 
     public static void ShowAd(float x, float y)
     {
+        if (!IsBannerShown)
+        {
+            Debug.Log("AppLovin: banner shown");
+        }
         IsBannerShown = true;
     }
 
     public static void HideAd()
     {
+        if (IsBannerShown)
+        {
+            Debug.Log("AppLovin: banner hidden");
+        }
         IsBannerShown = false;
     }
 
