@@ -203,14 +203,6 @@ public static class GameStart
     /// <summary> A placeholder object, a blank asset, or a new serializable value for an empty field. </summary>
     private static object CreateValue(Type type, string fieldName, Transform owner, string path, string name)
     {
-        if (type == typeof(string))
-        {
-            return string.Empty;
-        }
-        if (type.IsArray)
-        {
-            return Array.CreateInstance(type.GetElementType(), 0);
-        }
         if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
         {
             Component shared = s_shared.Find(c => type.IsInstanceOfType(c) && !(c is Transform));

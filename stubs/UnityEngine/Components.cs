@@ -173,11 +173,6 @@ namespace UnityEngine
             m_sleeping = true;
         }
 
-        public bool IsSleeping()
-        {
-            return m_sleeping;
-        }
-
         internal static void Simulate(float step)
         {
             foreach (GameObject go in Engine.s_objects.ToArray())
@@ -237,31 +232,16 @@ namespace UnityEngine
         public Vector3[] vertices { get; set; } = new Vector3[0];
         public int[] triangles { get; set; } = new int[0];
         public Vector2[] uv { get; set; } = new Vector2[0];
-        public Vector3[] normals { get; private set; } = new Vector3[0];
 
         public void Clear()
         {
             vertices = new Vector3[0];
             triangles = new int[0];
             uv = new Vector2[0];
-            normals = new Vector3[0];
         }
 
         public void RecalculateNormals()
         {
-            var result = new Vector3[vertices.Length];
-            for (int i = 0; i + 2 < triangles.Length; i += 3)
-            {
-                Vector3 normal = Vector3.Cross(vertices[triangles[i + 1]] - vertices[triangles[i]], vertices[triangles[i + 2]] - vertices[triangles[i]]);
-                result[triangles[i]] += normal;
-                result[triangles[i + 1]] += normal;
-                result[triangles[i + 2]] += normal;
-            }
-            for (int i = 0; i < result.Length; i++)
-            {
-                result[i] = result[i].normalized;
-            }
-            normals = result;
         }
     }
 
@@ -411,17 +391,13 @@ namespace UnityEngine
             set { m_clip = value; }
         }
 
-        public string LastPlayed { get; private set; }
-
         public bool Play()
         {
-            LastPlayed = clip.name;
             return true;
         }
 
         public bool Play(string animation)
         {
-            LastPlayed = animation;
             return true;
         }
     }

@@ -87,8 +87,6 @@ namespace UnityEngine
             m_stack.Push(routine);
         }
 
-        internal bool WaitsForFixedUpdate { get { return m_wait is WaitForFixedUpdate; } }
-
         /// <summary> True when the routine may go on in this frame's coroutine pass. </summary>
         internal bool IsReady(bool fixedStep)
         {

@@ -81,9 +81,6 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0,
-        Escape = 27,
-        Space = 32,
         P = 112
     }
 
@@ -201,11 +198,6 @@ namespace UnityEngine
             Log(message);
         }
 
-        public static void LogWarning(object message)
-        {
-            Log("Warning: " + message);
-        }
-
         public static void LogError(object message)
         {
             Errors.Add(message == null ? "null" : message.ToString());
@@ -251,20 +243,15 @@ namespace UnityEngine
             try
             {
                 bytes = File.ReadAllBytes(path);
-                text = System.Text.Encoding.UTF8.GetString(bytes);
             }
-            catch (Exception exception)
+            catch (Exception)
             {
-                error = exception.Message;
                 bytes = new byte[0];
-                text = string.Empty;
             }
         }
 
         public bool isDone { get { return true; } }
         public byte[] bytes { get; private set; }
-        public string text { get; private set; }
-        public string error { get; private set; }
     }
 
     public static class LayerMask

@@ -57,11 +57,6 @@ namespace UnityEngine
 
         public int childCount { get { return m_children.Count; } }
 
-        public Transform GetChild(int index)
-        {
-            return m_children[index];
-        }
-
         public Vector3 TransformPoint(Vector3 point)
         {
             return position + rotation * Vector3.Scale(lossyScale, point);

@@ -27,7 +27,6 @@ namespace UnityEngine.UI
 
     public class Button : MonoBehaviour
     {
-        public bool interactable { get; set; } = true;
     }
 
     public class InputField : MonoBehaviour
