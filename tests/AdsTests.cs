@@ -175,11 +175,6 @@ public class AdsTests : GameTest
         Assert.False(AppLovin.IsBannerShown);
     }
 
-    private int[] ColumnTypes()
-    {
-        return Gameplay.Column.GetComponentsInChildren<ColumnSegment>().OrderBy(s => s.transform.position.y).Select(s => s.Entity.Type).ToArray();
-    }
-
     private static void UseUpCrossPromo()
     {
         PersistentDataManager.Instance.SetValue("CrossPromo_KnightsCrossPromoMessage_Clicked", true);

@@ -169,13 +169,7 @@ public class ChallengeTests : GameTest
 
     private static bool Marked(Component element, string mark)
     {
-        return element.transform.Cast<Transform>().Any(t => t.name == mark && t.gameObject.activeSelf);
-    }
-
-    private void ClosePreview()
-    {
-        Find<LevelGoalsPreviewPanel>().OnCloseButtonClick();
-        Engine.RunFrame();
+        return Child(element, mark).activeSelf;
     }
 
     /// <summary> A returning player whose save has every level unlocked. </summary>
@@ -202,15 +196,6 @@ public class ChallengeTests : GameTest
         }
     }
 
-    /// <summary> Once the column has settled, rebuilds it with a run of the ring's type on top and taps when the ring touches only that run. </summary>
-    private void Match(int run)
-    {
-        Settle();
-        Arrange(0, Enumerable.Range(0, Math.Max(0, 8 - run)).Select(i => 1 + i % 3).Concat(Enumerable.Repeat(0, run)).ToArray());
-        TapWhen(AllMatch);
-        Engine.RunFrame();
-    }
-
     /// <summary> Taps when the ring touches a column that holds none of its type. </summary>
     private void Miss()
     {
@@ -218,11 +203,5 @@ public class ChallengeTests : GameTest
         Arrange(0, Enumerable.Range(0, 8).Select(i => 1 + i % 3).ToArray());
         TapWhen((ring, segments) => segments.Count > 0);
         Engine.RunFrame();
-    }
-
-    private void Settle()
-    {
-        Engine.RunSeconds(0.7f);
-        RunUntil(() => Gameplay.CurrentRing != null);
     }
 }

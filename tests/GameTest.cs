@@ -205,6 +205,48 @@ public abstract class GameTest : IDisposable
         Engine.RunFrame();
     }
 
+    /// <summary> Once the column has settled, rebuilds it with a run of the ring's type on top and taps when the ring touches only that run. </summary>
+    protected void Match(int run)
+    {
+        Settle();
+        Arrange(0, Enumerable.Range(0, Math.Max(0, 8 - run)).Select(i => 1 + i % 3).Concat(Enumerable.Repeat(0, run)).ToArray());
+        TapWhen(AllMatch);
+        Engine.RunFrame();
+    }
+
+    protected void Settle()
+    {
+        Engine.RunSeconds(0.7f);
+        RunUntil(() => Gameplay.CurrentRing != null);
+    }
+
+    protected void Pause()
+    {
+        RunUntil(() => !Gameplay.IsPaused);
+        Find<GameplayPanel>().OnPauseButtonClick();
+        Engine.RunFrame();
+        Assert.Equal(GameState.Pause, State);
+        Assert.True(Gameplay.IsPaused);
+    }
+
+    protected void ClosePreview()
+    {
+        Find<LevelGoalsPreviewPanel>().OnCloseButtonClick();
+        Engine.RunFrame();
+    }
+
+    /// <summary> The column's entity types, bottom to top. </summary>
+    protected int[] ColumnTypes()
+    {
+        return Gameplay.Column.GetComponentsInChildren<ColumnSegment>().OrderBy(s => s.transform.position.y).Select(s => s.Entity.Type).ToArray();
+    }
+
+    /// <summary> The child of a list element or panel with that name. </summary>
+    protected static GameObject Child(Component element, string name)
+    {
+        return element.transform.Cast<Transform>().Single(t => t.name == name).gameObject;
+    }
+
     /// <summary> Every touched segment has the ring's type. </summary>
     protected static bool AllMatch(Ring ring, List<ColumnSegment> segments)
     {

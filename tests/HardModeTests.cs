@@ -11,9 +11,7 @@ public class HardModeTests : GameTest
         StartEndless();
         LoseEndless();
         Find<ResultsPanel>().OnExitButtonClick();
-        RunUntil(() => !Gameplay.IsPaused);
-        Find<GameplayPanel>().OnPauseButtonClick();
-        Engine.RunFrame();
+        Pause();
         Find<PausePanel>().OnExitButtonClick();
         Engine.RunFrame();
         int analyticsEvents = GameAnalyticsSDK.GameAnalytics.ProgressionEvents.Count;

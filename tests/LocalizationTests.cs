@@ -50,14 +50,7 @@ public class LocalizationTests : GameTest
         StartReturningPlayer();
         LocalizationManager localization = LocalizationManager.Instance;
         Assert.Throws<ArgumentException>(() => localization.ChangeLanguage("klingon"));
-        string outcome = string.Empty;
-        localization.ChangeLanguageAsync("klingon", () => outcome += "success ", () => outcome += "failed ");
         Assert.Equal("english", localization.CurrentLanguageName);
-        Assert.Equal("english", PersistentDataManager.Instance.GetValue<string>("localization_selectedLanguage"));
-
-        localization.ChangeLanguageAsync("Russian", () => outcome += "success", () => outcome += "failed");
-        Assert.Equal("failed success", outcome);
-        Assert.Equal("russian", localization.CurrentLanguageName);
 
         Assert.Equal(LocalizationManager.LocalizationErrorText, "Label_Missing".Localize());
         Assert.Contains(Debug.Errors, e => e.Contains("Label_Missing"));

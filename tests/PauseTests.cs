@@ -109,21 +109,6 @@ public class PauseTests : GameTest
         Assert.Equal(GameState.MainMenu, State);
     }
 
-    private void Pause()
-    {
-        RunUntil(() => !Gameplay.IsPaused);
-        Find<GameplayPanel>().OnPauseButtonClick();
-        Engine.RunFrame();
-        Assert.Equal(GameState.Pause, State);
-        Assert.True(Gameplay.IsPaused);
-    }
-
-    private void ClosePreview()
-    {
-        Find<LevelGoalsPreviewPanel>().OnCloseButtonClick();
-        Engine.RunFrame();
-    }
-
     private List<GameState> StatesDuring(Action action)
     {
         var states = new List<GameState>();
@@ -133,19 +118,5 @@ public class PauseTests : GameTest
         Engine.RunFrame();
         MainManager.Instance.EventGameStateChanged -= record;
         return states;
-    }
-
-    private static GameObject Child(Component element, string name)
-    {
-        return element.transform.Cast<Transform>().Single(t => t.name == name).gameObject;
-    }
-
-    /// <summary> Once the column has settled, rebuilds it with a run of the ring's type on top and taps when the ring touches only that run. </summary>
-    private void Match(int run)
-    {
-        Engine.RunSeconds(0.7f);
-        RunUntil(() => Gameplay.CurrentRing != null);
-        Arrange(0, Enumerable.Range(0, 8 - run).Select(i => 1 + i % 3).Concat(Enumerable.Repeat(0, run)).ToArray());
-        TapWhen(AllMatch);
     }
 }

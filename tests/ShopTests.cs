@@ -129,7 +129,7 @@ public class ShopTests : GameTest
     /// <summary> The ids of the items whose mark is shown (or, for the locked mark, hidden). </summary>
     private IEnumerable<int> Marked(string mark, bool shown)
     {
-        return Items().Where(e => e.GetComponentsInChildren<Transform>(true).Single(t => t.name == mark).gameObject.activeSelf == shown).Select(Id).OrderBy(id => id);
+        return Items().Where(e => Child(e, mark).activeSelf == shown).Select(Id).OrderBy(id => id);
     }
 
     private IEnumerable<int> Owned()

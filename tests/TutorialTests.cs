@@ -63,7 +63,9 @@ public class TutorialTests : GameTest
         StartEndless();
         Assert.Equal(Scripted, ColumnTypes());
         Assert.False(InputManager.Instance.IsInputHandlingEnabled);
-        PauseAndExit();
+        Pause();
+        Find<PausePanel>().OnExitButtonClick();
+        Engine.RunFrame();
         PlayHardGameAndExit();
     }
 
@@ -78,8 +80,7 @@ public class TutorialTests : GameTest
         Engine.RunSeconds(0.5f);
         int[] column = ColumnTypes();
 
-        Find<GameplayPanel>().OnPauseButtonClick();
-        Engine.RunFrame();
+        Pause();
         Find<PausePanel>().OnResumeButtonClick();
         Engine.RunFrame();
         Assert.Equal(column, ColumnTypes());
@@ -98,20 +99,8 @@ public class TutorialTests : GameTest
         Arrange(0, 1, 2, 3, 1, 2, 3, 1, 0);
         TapWhen(AllMatch);
         Assert.Equal(1, Gameplay.CurrentScore);
-        PauseAndExit();
-    }
-
-    private void PauseAndExit()
-    {
-        RunUntil(() => !Gameplay.IsPaused);
-        Find<GameplayPanel>().OnPauseButtonClick();
-        Engine.RunFrame();
+        Pause();
         Find<PausePanel>().OnExitButtonClick();
         Engine.RunFrame();
-    }
-
-    private int[] ColumnTypes()
-    {
-        return Gameplay.Column.GetComponentsInChildren<ColumnSegment>().OrderBy(s => s.transform.position.y).Select(s => s.Entity.Type).ToArray();
     }
 }
