@@ -51,7 +51,6 @@ namespace GooglePlayGames.Native.Cwrapper
     {
         internal enum ResponseStatus
         {
-            Valid = 1,
             InternalError = -1
         }
     }

@@ -15,14 +15,10 @@ namespace GooglePlayGames.BasicApi
 {
     public enum CommonStatusCodes
     {
-        Success = 0,
-        Failure = 1
     }
 
     public enum ResponseStatus
     {
-        Success = 1,
-        Failure = -1
     }
 }
 

@@ -12,33 +12,12 @@ namespace UnityEngine
         public float value;
         public float inTangent;
         public float outTangent;
-
-        public Keyframe(float time, float value) : this(time, value, 0, 0)
-        {
-        }
-
-        public Keyframe(float time, float value, float inTangent, float outTangent)
-        {
-            this.time = time;
-            this.value = value;
-            this.inTangent = inTangent;
-            this.outTangent = outTangent;
-        }
     }
 
     [Serializable]
     public class AnimationCurve
     {
         public Keyframe[] keys = new Keyframe[0];
-
-        public AnimationCurve()
-        {
-        }
-
-        public AnimationCurve(params Keyframe[] keys)
-        {
-            this.keys = keys;
-        }
 
         public int length { get { return keys.Length; } }
 
@@ -91,7 +70,6 @@ namespace UnityEngine
     [Flags]
     public enum RigidbodyConstraints
     {
-        None = 0,
         FreezePositionX = 2,
         FreezePositionY = 4,
         FreezePositionZ = 8
@@ -126,7 +104,6 @@ namespace UnityEngine
 
         public bool isKinematic
         {
-            get { return m_isKinematic; }
             set
             {
                 m_isKinematic = value;
@@ -224,7 +201,6 @@ namespace UnityEngine
     public class MeshCollider : Collider
     {
         public bool convex { get; set; }
-        public Mesh sharedMesh { get; set; }
     }
 
     public class Mesh : Object
@@ -248,7 +224,6 @@ namespace UnityEngine
     public class MeshFilter : Component
     {
         public Mesh sharedMesh { get; set; }
-        public Mesh mesh { get { return sharedMesh; } set { sharedMesh = value; } }
     }
 
     [Serializable]
@@ -259,9 +234,7 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        public bool enabled { get; set; } = true;
         public Material sharedMaterial { get; set; }
-        public Material material { get { return sharedMaterial; } set { sharedMaterial = value; } }
     }
 
     public class MeshRenderer : Renderer
@@ -348,7 +321,7 @@ namespace UnityEngine
         public float volume { get; set; } = 1;
         public float pitch { get; set; } = 1;
         public float time { get; set; }
-        public bool loop { get; set; }
+        public bool loop { get; }
 
         public bool isPlaying
         {
@@ -388,7 +361,6 @@ namespace UnityEngine
                 }
                 return m_clip;
             }
-            set { m_clip = value; }
         }
 
         public bool Play()

@@ -49,8 +49,6 @@ namespace UnityEngine
 
         public string tag { get; set; } = "Untagged";
 
-        public GameObject gameObject { get { return this; } }
-
         public bool activeSelf { get { return m_activeSelf; } }
 
         public bool activeInHierarchy
@@ -200,12 +198,7 @@ namespace UnityEngine
 
     public enum PrimitiveType
     {
-        Sphere,
-        Capsule,
-        Cylinder,
-        Cube,
-        Plane,
-        Quad
+        Cylinder
     }
 
     public class Component : Object
@@ -215,8 +208,6 @@ namespace UnityEngine
         public GameObject gameObject { get { return m_gameObject; } }
 
         public Transform transform { get { return m_gameObject.transform; } }
-
-        public string tag { get { return m_gameObject.tag; } set { m_gameObject.tag = value; } }
 
         public override string name
         {

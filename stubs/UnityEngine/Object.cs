@@ -36,16 +36,6 @@ namespace UnityEngine
             return !(a == b);
         }
 
-        public static implicit operator bool(Object obj)
-        {
-            return obj != null;
-        }
-
-        public override string ToString()
-        {
-            return name + " (" + GetType().Name + ")";
-        }
-
         /// <summary> Deferred to the end of the frame, as in Unity. </summary>
         public static void Destroy(Object obj)
         {

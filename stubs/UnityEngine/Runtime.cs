@@ -68,9 +68,7 @@ namespace UnityEngine
     {
         Began,
         Moved,
-        Stationary,
-        Ended,
-        Canceled
+        Ended
     }
 
     public struct Touch
@@ -129,9 +127,6 @@ namespace UnityEngine
 
     public enum RuntimePlatform
     {
-        OSXEditor = 0,
-        WindowsEditor = 7,
-        IPhonePlayer = 8,
         Android = 11
     }
 
@@ -139,9 +134,7 @@ namespace UnityEngine
     {
         English = 10,
         French = 14,
-        German = 15,
-        Russian = 30,
-        Unknown = 42
+        Russian = 30
     }
 
     public static class Application
@@ -191,11 +184,6 @@ namespace UnityEngine
             {
                 Console.WriteLine(message);
             }
-        }
-
-        public static void Log(object message, Object context)
-        {
-            Log(message);
         }
 
         public static void LogError(object message)

@@ -60,7 +60,6 @@ namespace UnityEngine.UI
                 }
                 return m_content;
             }
-            set { m_content = value; }
         }
     }
 }
