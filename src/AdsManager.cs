@@ -98,6 +98,14 @@ public class AdsManager : SingletonGameObject<AdsManager>
 			ShowLoadingScreen();
 			AppLovin.ShowRewardedInterstitial();
 		}
+		else
+		{
+			if (suppressAdIsNotAvailableMessage == false)
+			{
+				UIMessage.Show(UIMessageType.AdIsNotAvailableMessage);
+			}
+			onFail.SafeInvoke();
+		}
 	}
 
 
@@ -247,9 +255,18 @@ public class AdsManager : SingletonGameObject<AdsManager>
 		}
 		else if (ev.Contains("HIDDENREWARDED")) 
 		{
-			// No callback runs here, so a rewarded ad closed without approval leaves the callback
-			// pair stored until the next request replaces it.
+			// A rewarded ad closed before its reward was approved brings sound back and runs the fail
+			// callback; an approval still waiting in the slot is kept.
 			HideLoadingScreen();
+			if (m_callbacks.ContainsKey(AdType.RewardedVideo) && m_invokeOnUpdateCallback == null)
+			{
+				m_invokeOnUpdateCallback = () =>
+				{
+					EnableAllSounds();
+					m_callbacks[AdType.RewardedVideo].Item2.SafeInvoke();
+					m_callbacks.Remove(AdType.RewardedVideo);
+				};
+			}
 			AppLovin.LoadRewardedInterstitial();
 		}
 		else if (ev.Contains("LOADINTERFAILED")) 
@@ -332,8 +349,8 @@ public class AdsManager : SingletonGameObject<AdsManager>
 
 
 	/// <summary>
-	/// On timeout the close events are faked so a pending interstitial success callback runs, sound
-	/// comes back, and the rewarded ad gets reloaded.
+	/// On timeout the rewarded ad's failure and close events are faked, so its fail callback runs,
+	/// sound comes back, and the rewarded ad gets reloaded.
 	/// </summary>
 	private IEnumerator LoadingScreenTimeoutSwitchOffCoroutine(float timer)
 	{
@@ -341,7 +358,7 @@ public class AdsManager : SingletonGameObject<AdsManager>
 		HideLoadingScreen();
 		if (m_callbacks.ContainsKey(AdType.RewardedVideo))
 		{
-			onAppLovinEventReceived("HIDDENINTER");
+			onAppLovinEventReceived("LOADREWARDEDFAILED");
 			onAppLovinEventReceived("HIDDENREWARDED");
 		}
 	}

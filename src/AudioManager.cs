@@ -258,9 +258,9 @@ public class AudioManager : SingletonGameObject<AudioManager>
         {
             if (source.clip != null && source.isPlaying)
             {
-                // This passes the clip asset name, not the registered name, so it only matches
-                // when the two are the same.
-                StopLoopedSound(source.clip.name);
+                // As above, the clip asset name is mapped back to the registered name.
+                NamedClip namedClip = m_soundClips.Find(x => x.Clip.name.Equals(source.clip.name));
+                StopLoopedSound(namedClip.Name);
             }
         }
     }
@@ -316,9 +316,8 @@ public class AudioManager : SingletonGameObject<AudioManager>
 
     private void StopSoundInner(AudioSource audioSource)
     {
-        // Looks only in the sound clips, so stopping music whose clip is not also in that list
-        // throws.
-        NamedClip namedClip = m_soundClips.Find(x => x.Clip.name.Equals(audioSource.clip.name));
+        // Music clips are looked up too, so the music source can be stopped.
+        NamedClip namedClip = m_soundClips.Find(x => x.Clip.name.Equals(audioSource.clip.name)) ?? m_musicClips.Find(x => x.Clip.name.Equals(audioSource.clip.name));
         SoundSettings settings = GetSettings(namedClip.Name);
         if (settings.FadeOutTime != 0.0f)
         {

@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 
 /// <summary>
@@ -23,6 +26,7 @@ public class BinaryFormatterPersistentDataSerializer : IPersistentDataSerializer
 
     /// <summary>
     /// Читает сериализованный по указанному пути файл и возвращает его. Не записывает его.
+    /// Читает только типы, которые хранит сохранение игры; другой тип в файле даёт SerializationException.
     /// </summary>
     /// <param name="path">Путь к файлу для чтения</param>
     public T Deserialize<T>(string path)
@@ -31,7 +35,32 @@ public class BinaryFormatterPersistentDataSerializer : IPersistentDataSerializer
         using (MemoryStream memStream = new MemoryStream(file))
         {
             BinaryFormatter binForm = new BinaryFormatter();
+            binForm.Binder = new SavedTypesBinder();
             return (T)binForm.Deserialize(memStream);
+        }
+    }
+
+    /// <summary>
+    /// Пропускает только типы, которые игра записывает в сохранение (строки, числа, bool и даты
+    /// пишутся как примитивы и сюда не приходят).
+    /// </summary>
+    private class SavedTypesBinder : SerializationBinder
+    {
+        private static readonly Type[] s_savedTypes =
+        {
+            typeof(Dictionary<string, object>), typeof(KeyValuePair<string, object>), typeof(List<int>),
+            // Компаратор ключей словаря, под этим именем он и пишется.
+            Type.GetType("System.Collections.Generic.GenericEqualityComparer`1[System.String]")
+        };
+
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            Type type = Type.GetType(typeName + ", " + assemblyName);
+            if (Array.IndexOf(s_savedTypes, type) < 0)
+            {
+                throw new SerializationException("A save may not hold " + typeName);
+            }
+            return type;
         }
     }
 }

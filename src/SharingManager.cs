@@ -71,30 +71,35 @@ public class SharingManager : SingletonGameObject<SharingManager>
         // to finish.
         yield return new WaitForSeconds(1f);
 
-        AndroidJavaClass intentClass = new AndroidJavaClass("android.content.Intent");
-        AndroidJavaObject intentObject = new AndroidJavaObject("android.content.Intent");
-        intentObject.Call<AndroidJavaObject>("setAction", intentClass.GetStatic<string>("ACTION_SEND"));
-        AndroidJavaClass uriClass = new AndroidJavaClass("android.net.Uri");
-        AndroidJavaObject uriObject = uriClass.CallStatic<AndroidJavaObject>("parse", "file://" + screenshotPath);
-        intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_STREAM"), uriObject);
-        intentObject.Call<AndroidJavaObject>("setType", "image/png");
-        // Link is empty, so the shared text is the message followed by a bare newline.
-        intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_TEXT"), Message + System.Environment.NewLine + Link);
-        AndroidJavaClass unity = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        AndroidJavaObject currentActivity = unity.GetStatic<AndroidJavaObject>("currentActivity");
-        // The chooser lets the user pick a target app each time instead of using a default.
-        AndroidJavaObject jChooser = intentClass.CallStatic<AndroidJavaObject>("createChooser", intentObject, Topic);
-        currentActivity.Call("startActivity", jChooser);
-
-        if(m_currentLockScreen != null)
+        try
         {
-            m_currentLockScreen.Close();
-            m_currentLockScreen = null;
+            AndroidJavaClass intentClass = new AndroidJavaClass("android.content.Intent");
+            AndroidJavaObject intentObject = new AndroidJavaObject("android.content.Intent");
+            intentObject.Call<AndroidJavaObject>("setAction", intentClass.GetStatic<string>("ACTION_SEND"));
+            AndroidJavaClass uriClass = new AndroidJavaClass("android.net.Uri");
+            AndroidJavaObject uriObject = uriClass.CallStatic<AndroidJavaObject>("parse", "file://" + screenshotPath);
+            intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_STREAM"), uriObject);
+            intentObject.Call<AndroidJavaObject>("setType", "image/png");
+            // Link is empty, so the shared text is the message followed by a bare newline.
+            intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_TEXT"), Message + System.Environment.NewLine + Link);
+            AndroidJavaClass unity = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+            AndroidJavaObject currentActivity = unity.GetStatic<AndroidJavaObject>("currentActivity");
+            // The chooser lets the user pick a target app each time instead of using a default.
+            AndroidJavaObject jChooser = intentClass.CallStatic<AndroidJavaObject>("createChooser", intentObject, Topic);
+            currentActivity.Call("startActivity", jChooser);
         }
+        finally
+        {
+            if(m_currentLockScreen != null)
+            {
+                m_currentLockScreen.Close();
+                m_currentLockScreen = null;
+            }
 
-        // Cleared last so ShareScreenshot accepts a new request only after the chooser has been
-        // launched.
-        m_currentSharingCoroutine = null;
+            // Cleared last so ShareScreenshot accepts a new request only after the chooser has been
+            // launched, or the Java calls have thrown.
+            m_currentSharingCoroutine = null;
+        }
     }
 
     /// <summary>

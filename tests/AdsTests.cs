@@ -33,6 +33,44 @@ public class AdsTests : GameTest
     }
 
     [Fact]
+    public void AVideoClosedEarlyUnansweredOrMissingBringsSoundBackAndContinuesNothing()
+    {
+        StartReturningPlayer();
+        StartEndless();
+        LoseEndless();
+
+        // The player closes it before the reward is approved.
+        AppLovin.RewardedOutcome = new[] { "HIDDENREWARDED" };
+        Find<ResultsPanel>().OnWatchVideoButtonClick();
+        Assert.Equal(0, AudioListener.volume);
+        Engine.RunSeconds(0.2f);
+        Assert.Equal(1, AudioListener.volume);
+        Assert.Null(Find<UILoadingSpinBar>());
+        Assert.Null(Find<UIRewardAfterVideoWatchedMessage>());
+        Assert.False(FindAll<UIMessage>().Exists(m => m.Type == UIMessageType.AdIsNotAvailableMessage));
+
+        // The SDK never answers: after 20 s the ad counts as not available.
+        AppLovin.RewardedOutcome = new string[0];
+        AppLovin.HasRewardedFill = false;
+        Find<ResultsPanel>().OnWatchVideoButtonClick();
+        Engine.RunSeconds(19.9f);
+        Assert.Equal(0, AudioListener.volume);
+        Engine.RunSeconds(0.2f);
+        Assert.Equal(1, AudioListener.volume);
+        Assert.Null(Find<UILoadingSpinBar>());
+        UIMessage notAvailable = FindAll<UIMessage>().Single(m => m.Type == UIMessageType.AdIsNotAvailableMessage);
+        notAvailable.OnCloseButtonClick();
+        Engine.RunFrame();
+
+        // No ad has loaded since: the player is told at once.
+        Find<ResultsPanel>().OnWatchVideoButtonClick();
+        Engine.RunFrame();
+        Assert.Single(FindAll<UIMessage>(), m => m.Type == UIMessageType.AdIsNotAvailableMessage);
+        Assert.Equal(1, AudioListener.volume);
+        Assert.Equal(GameState.ResultScreen, State);
+    }
+
+    [Fact]
     public void TheContinueButtonComesOnlyAfterALossAndHidesWhenItsTimeRunsOut()
     {
         StartReturningPlayer();

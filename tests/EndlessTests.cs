@@ -143,6 +143,25 @@ public class EndlessTests : GameTest
     }
 
     [Fact]
+    public void StopAllSoundsAndStopMusicStopWhatPlaysUnderItsAssetName()
+    {
+        StartReturningPlayer();
+        AudioManager.Instance.StartPlayLoopedSound("ButtonClick");
+        AudioManager.Instance.PlaySound("StartButtonClick");
+        Assert.Equal(new[] { "button_click", "start_click", "theme" }, Playing());
+
+        AudioManager.Instance.StopAllSounds();
+        Assert.Equal(new[] { "theme" }, Playing());
+        AudioManager.Instance.StopMusic();
+        Assert.Empty(Playing());
+    }
+
+    private string[] Playing()
+    {
+        return FindAll<AudioSource>().Where(s => s.isPlaying).Select(s => s.clip.name).OrderBy(n => n).ToArray();
+    }
+
+    [Fact]
     public void SoundCanBeTurnedOffAndStaysOffAfterARestart()
     {
         StartReturningPlayer();

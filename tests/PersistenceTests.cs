@@ -43,4 +43,14 @@ public class PersistenceTests : GameTest
         Assert.False(PersistentDataManager.Instance.ContainsKey("int"));
         Assert.Contains(Debug.Errors, e => e.StartsWith("Unable to deserialize persistent data"));
     }
+
+    [Fact]
+    public void ASaveHoldingATypeTheGameNeverSavesIsRefused()
+    {
+        var save = new Dictionary<string, object> { { "int", 42 }, { "names", new List<string> { "a" } } };
+        new BinaryFormatterPersistentDataSerializer().Serialize(Path.Combine(DataPath, "persistentData.dat"), save);
+
+        Assert.False(PersistentDataManager.Instance.ContainsKey("int"));
+        Assert.Contains(Debug.Errors, e => e.StartsWith("Unable to deserialize persistent data") && e.Contains("may not hold"));
+    }
 }

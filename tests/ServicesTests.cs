@@ -104,4 +104,21 @@ public class ServicesTests : GameTest
         SharingManager.Instance.ShareScreenshot();
         RunUntil(() => AndroidJavaObject.LastStartedChooser != null, 3);
     }
+
+    [Fact]
+    public void AShareThatTheDeviceRefusesClosesTheLockScreenAndTheNextShareRuns()
+    {
+        StartReturningPlayer();
+        AndroidJavaObject.StartActivityFailure = new InvalidOperationException("file URI exposed beyond app");
+        SharingManager.Instance.ShareScreenshot();
+        RunUntil(() => Engine.Exceptions.Count > 0, 3);
+        Assert.Equal("file URI exposed beyond app", Engine.Exceptions.Single().Message);
+        Engine.Exceptions.Clear();
+        Engine.RunFrame();
+        Assert.Null(Find<UILockScreen>());
+
+        AndroidJavaObject.StartActivityFailure = null;
+        SharingManager.Instance.ShareScreenshot();
+        RunUntil(() => AndroidJavaObject.LastStartedChooser != null, 3);
+    }
 }

@@ -9,6 +9,12 @@ public static class AppLovin
     /// <summary> True while the banner is shown (ShowAd), false after HideAd. </summary>
     public static bool IsBannerShown;
 
+    /// <summary> False while the network has no rewarded ad to fill a load (for tests). </summary>
+    public static bool HasRewardedFill = true;
+
+    /// <summary> What a shown rewarded ad sends after DISPLAYEDREWARDED (for tests: closed early, or no answer). </summary>
+    public static string[] RewardedOutcome = { "REWARDAPPROVEDINFO", "HIDDENREWARDED" };
+
     private static string s_listenerName;
     private static bool s_interstitialPreloaded;
     private static bool s_rewardedLoaded;
@@ -35,7 +41,7 @@ public static class AppLovin
 
     public static void LoadRewardedInterstitial()
     {
-        s_rewardedLoaded = true;
+        s_rewardedLoaded = HasRewardedFill;
     }
 
     public static bool HasPreloadedInterstitial()
@@ -70,8 +76,10 @@ public static class AppLovin
             Debug.Log("AppLovin: rewarded video shown");
             s_rewardedLoaded = false;
             SendLater("DISPLAYEDREWARDED", 1);
-            SendLater("REWARDAPPROVEDINFO", 2);
-            SendLater("HIDDENREWARDED", 3);
+            for (int i = 0; i < RewardedOutcome.Length; i++)
+            {
+                SendLater(RewardedOutcome[i], 2 + i);
+            }
         }
         else
         {
@@ -101,6 +109,8 @@ public static class AppLovin
     public static void Reset()
     {
         IsBannerShown = false;
+        HasRewardedFill = true;
+        RewardedOutcome = new[] { "REWARDAPPROVEDINFO", "HIDDENREWARDED" };
         s_generation++;
         s_listenerName = null;
         s_interstitialPreloaded = false;

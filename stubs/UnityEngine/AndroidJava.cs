@@ -12,6 +12,9 @@ namespace UnityEngine
         /// <summary> The chooser last passed to the activity's startActivity (for tests). </summary>
         public static AndroidJavaObject LastStartedChooser;
 
+        /// <summary> Thrown by the activity's startActivity while set, as by a device that refuses the intent (for tests). </summary>
+        public static Exception StartActivityFailure;
+
         public AndroidJavaObject(string className)
         {
             ClassName = className;
@@ -54,6 +57,10 @@ namespace UnityEngine
         {
             if (methodName == "startActivity")
             {
+                if (StartActivityFailure != null)
+                {
+                    throw StartActivityFailure;
+                }
                 AndroidJavaObject chooser = (AndroidJavaObject)args[0];
                 LastStartedChooser = chooser;
                 Debug.Log("startActivity: " + chooser.Describe());
@@ -62,10 +69,11 @@ namespace UnityEngine
             throw new Exception("AndroidJavaObject " + ClassName + ": no method " + methodName);
         }
 
-        /// <summary> Forgets the last started chooser (for tests). </summary>
+        /// <summary> Forgets the last started chooser and the failure (for tests). </summary>
         public static void Reset()
         {
             LastStartedChooser = null;
+            StartActivityFailure = null;
         }
 
         private string Describe()
