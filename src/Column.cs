@@ -16,7 +16,11 @@ public class Column : MonoBehaviour {
 
 	private float m_currentBasePositionOffset;
 
+	// The physics step before any slow motion, which every slow motion restores.
+	private float m_initFixedDeltaTime;
+
 	private void Start() {
+        m_initFixedDeltaTime = Time.fixedDeltaTime;
         // Create core cylinder
         GameObject core = GameObject.CreatePrimitive(PrimitiveType.Cylinder);
         core.name = "ColumnCore";
@@ -242,10 +246,10 @@ public class Column : MonoBehaviour {
     }
 
     private IEnumerator SlowMoCoroutine() {
-        float initFixedDeltaTime = Time.fixedDeltaTime;
+        float initFixedDeltaTime = m_initFixedDeltaTime;
         // fixedDeltaTime is divided by 5 so physics stays smooth at the low time scale. It is
         // restored at the end, so stopping this coroutine early would leave it changed.
-        Time.fixedDeltaTime /= 5;
+        Time.fixedDeltaTime = initFixedDeltaTime / 5;
 
         float lerpTime = 0.5f;
         float timePast = 0f;

@@ -384,9 +384,12 @@ public class RingShattersHolder : MonoBehaviour, IReusableSpawnableObject
         {
             foreach (Rigidbody shatter in m_shattersRigidbodies)
             {
-                // Deactivated pieces are still in the array; their last position is used again, so
-                // the counter can drop more than once for the same piece and the loop may end
-                // early.
+                // Deactivated pieces are still in the array; they are skipped, so the counter drops
+                // once for each piece.
+                if (!shatter.gameObject.activeSelf)
+                {
+                    continue;
+                }
                 if ((targetPosition - shatter.position).sqrMagnitude <= AttractionDestroySqrMagnitude)
                 {
                     shatter.gameObject.SetActive(false);

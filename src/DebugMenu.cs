@@ -18,8 +18,12 @@ public class DebugMenu : MonoBehaviour
 
     public void OnChangeLevelButtonClick()
     {
-        SingletonGameObject<GameplayManager>.Instance.EndlessModeLevel = int.Parse(m_changeLevelInputField.text.Trim());
-        SingletonGameObject<GameplayManager>.Instance.SaveGameState();
+        int level;
+        if (int.TryParse(m_changeLevelInputField.text.Trim(), out level))
+        {
+            SingletonGameObject<GameplayManager>.Instance.EndlessModeLevel = level;
+            SingletonGameObject<GameplayManager>.Instance.SaveGameState();
+        }
         OnToggleDebugMenuButtonClick();
     }
 }

@@ -1256,11 +1256,10 @@ public class GameplayManager : SingletonGameObject<GameplayManager>
             SingletonGameObject<MainManager>.Instance.GameState == GameState.ChallengeGameplay ||
             SingletonGameObject<MainManager>.Instance.GameState == GameState.HardGameplay)
         {
-            if (m_nextActionAllowedTime <= Time.time)
+            // CurrentRing is null between rings or while the next ring is still held back, and
+            // then a tap has no ring to resolve.
+            if (m_nextActionAllowedTime <= Time.time && CurrentRing != null)
             {
-                // TryResolveCurrentRing reads CurrentRing, which is null between rings or while
-                // the next ring is still held back; the input lock only covers the time after a
-                // ring becomes current.
                 bool ringResolved = TryResolveCurrentRing();
                 if (ringResolved)
                 {

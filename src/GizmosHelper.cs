@@ -42,13 +42,7 @@ public class GizmosHelper : SingletonGameObject<GizmosHelper>
             Gizmos.color = m_color;
             for (int i = 0; i < m_radialPointsCount; ++i)
             {
-                for (int j = 0; j < m_radialPointsCount; j++)
-                {
-                    if (i != j)
-                    {
-                        Gizmos.DrawLine(m_points[i], m_points[j]);
-                    }
-                }
+                Gizmos.DrawLine(m_points[i], m_points[(i + 1) % m_radialPointsCount]);
             }
         }
     }

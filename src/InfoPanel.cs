@@ -37,9 +37,17 @@ public class InfoPanel : MonoBehaviour
     public void OnOurGameButtonClick(int gameIndex)
     {
         SingletonGameObject<AudioManager>.Instance.PlaySound("ButtonClick");
-        // Always builds a Play Store market URI from AndroidLink; gameIndex must be a valid index
-        // into m_ourGamesLinks.
-        string link = "market://details?id=" + m_ourGamesLinks[gameIndex].AndroidLink;
+        // A Play Store market URI on Android, the App Store link on iOS, the default link
+        // elsewhere; gameIndex must be a valid index into m_ourGamesLinks.
+        string link = m_ourGamesLinks[gameIndex].DefaultLink;
+        if (Application.platform == RuntimePlatform.Android)
+        {
+            link = "market://details?id=" + m_ourGamesLinks[gameIndex].AndroidLink;
+        }
+        else if (Application.platform == RuntimePlatform.IPhonePlayer)
+        {
+            link = m_ourGamesLinks[gameIndex].IOSLink;
+        }
         Application.OpenURL(link);
     }
 

@@ -25,7 +25,7 @@ public class InputManager : SingletonGameObject<InputManager>
             {
                 phase = TouchPhase.Moved;
             }
-            var touch = new Touch {phase = phase, position = new Vector2(Input.mousePosition.x, Input.mousePosition.y)};
+            var touch = new Touch {fingerId = -1, phase = phase, position = new Vector2(Input.mousePosition.x, Input.mousePosition.y)};
             ProcessTouch(touch);
         }
     }
@@ -49,7 +49,8 @@ public class InputManager : SingletonGameObject<InputManager>
     /// <summary> Processes touch info. </summary>
     private void ProcessTouch(Touch touch)
     {
-        if (EventSystem.current.IsPointerOverGameObject(0))
+        // The mouse is pointer -1, a finger its own id.
+        if (EventSystem.current.IsPointerOverGameObject(touch.fingerId))
             return;
         switch (touch.phase)
         {

@@ -94,10 +94,11 @@ public static class MeshGenerator
         uv[verticesCount + 3] = new Vector2(uXTiling, uvTilingStepYAxis);
 
         // Caps use their own vertex copies so RecalculateNormals gives them flat normals instead
-        // of averaging them with the wall.
+        // of averaging them with the wall; the copies keep the rim's UVs.
         for (int i = 0; i < radialPointsCount * 2 + 2; ++i)
         {
             vertices[radialPointsCount * 2 + 2 + i] = vertices[i];
+            uv[radialPointsCount * 2 + 2 + i] = uv[i];
         }
 
         // TRIANGLES

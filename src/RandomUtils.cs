@@ -6,15 +6,18 @@ public static class RandomUtils
     // elements.Value is weight
     public static T GetRandomElementWeighted<T>(Dictionary<T, int> elements)
     {
-        // Keys are running weight sums: A=1, B=3 give keys 1 and 4. A zero weight after the first
-        // repeats a sum, and Add throws.
+        // Keys are running weight sums: A=1, B=3 give keys 1 and 4. A zero weight adds no key, as
+        // it would repeat a sum and can never be picked.
         Dictionary<int, T> weightElementPairs = new Dictionary<int, T>();
         
         int weightSum = 0;
         foreach (KeyValuePair<T, int> pair in elements)
         {
             weightSum += pair.Value;
-            weightElementPairs.Add(weightSum, pair.Key);
+            if (pair.Value != 0)
+            {
+                weightElementPairs.Add(weightSum, pair.Key);
+            }
         }
         
         // Range excludes the max, so results are 0..3: 0 picks A and 1–3 pick B. Empty input
@@ -33,7 +36,8 @@ public static class RandomUtils
 
     public static float Gaussian(float mu = 0, float sigma = 1)
     {
-        var u1 = UnityEngine.Random.Range(0f, 1f);
+        // u1 starts above 0, since the log of 0 is infinite.
+        var u1 = UnityEngine.Random.Range(float.Epsilon, 1f);
         var u2 = UnityEngine.Random.Range(0f, 1f);
 
         // Box–Muller transform: two uniform values give one standard normal sample.

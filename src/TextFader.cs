@@ -56,8 +56,13 @@ public class TextFader : UIFader
 			yield return null;
 		}
 		
-		// The last loop step may stop short of the target, so the colour is snapped to it here.
+		// The last loop step may stop short of the target, so the colour and the outlines are
+		// snapped to it here.
 		m_textField.color = targetColor;
+		foreach(Outline outline in m_outlineList)
+		{
+			outline.effectColor = new Color(outline.effectColor.r, outline.effectColor.g, outline.effectColor.b, targetColor.a);
+		}
 		
 		// Clearing the handle marks the fade as finished.
 		m_fadeInCoroutine = null;
@@ -87,6 +92,10 @@ public class TextFader : UIFader
 		}
 		
 		m_textField.color = targetColor;
+		foreach(Outline outline in m_outlineList)
+		{
+			outline.effectColor = new Color(outline.effectColor.r, outline.effectColor.g, outline.effectColor.b, targetColor.a);
+		}
 		
 		m_fadeOutCoroutine = null;
 		

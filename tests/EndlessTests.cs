@@ -59,12 +59,43 @@ public class EndlessTests : GameTest
         TapWhen((ring, segments) => AllMatch(ring, segments) && segments.Count == 1);
         Assert.Equal(1, Gameplay.CurrentMoney);
         Assert.NotEqual(100, Gameplay.NextRing.Entity.Type);
+        // A tap while the combo holds the next ring back finds no ring and does nothing.
+        Assert.Null(Gameplay.CurrentRing);
+        Engine.Tap();
+        Engine.RunFrame();
 
         RunUntil(() => Gameplay.Column.GetPlayableSegmentsCount() == Gameplay.CurrentSegmentsOnScreenCount && Gameplay.CurrentRing != null && Gameplay.NextRing != null);
         Arrange(0, 1, 0, 0, 0, 0, 2, 3, 1, 2, 3);
         TapWhen((ring, segments) => AllMatch(ring, segments) && segments.Count == 1);
         Assert.Equal(1 + 2, Gameplay.CurrentMoney);
         Assert.Equal(100, Gameplay.NextRing.Entity.Type);
+    }
+
+    [Fact]
+    public void ComboShattersGoBackToThePoolOnlyOnceEveryPieceHasArrived()
+    {
+        StartReturningPlayer();
+        StartEndless();
+        Match(3);
+        RingShattersHolder holder = FindAll<RingShattersHolder>().First();
+        Engine.RunSeconds(0.5f);
+        Rigidbody[] pieces = holder.GetComponentsInChildren<Rigidbody>();
+        pieces[0].transform.position += Vector3.down * 100;
+
+        RunUntil(() => !pieces[1].gameObject.activeSelf && !pieces[2].gameObject.activeSelf, 5);
+        Engine.RunSeconds(0.5f);
+        Assert.True(pieces[0].gameObject.activeSelf);
+        Assert.True(holder.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void TheCapsOfAColumnSegmentCarryTheUVsOfItsRim()
+    {
+        StartReturningPlayer();
+        StartEndless();
+        Mesh mesh = Gameplay.Column.GetComponentsInChildren<ColumnSegment>().First().GetComponentsInChildren<MeshFilter>().Single().sharedMesh;
+        int wallVertices = SettingsManager.Instance.ColumnRadialPointsCount * 2 + 2;
+        Assert.Equal(mesh.uv.Take(wallVertices), mesh.uv.Skip(wallVertices).Take(wallVertices));
     }
 
     [Fact]

@@ -21,6 +21,7 @@ public abstract class GameTest : IDisposable
         GameAnalyticsSDK.GameAnalytics.Reset();
         AndroidJavaObject.Reset();
         Application.OpenedURLs.Clear();
+        Application.platform = RuntimePlatform.Android;
         Application.systemLanguage = SystemLanguage.English;
         Debug.Quiet = true;
         Debug.Errors.Clear();

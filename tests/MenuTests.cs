@@ -19,6 +19,12 @@ public class MenuTests : GameTest
         Find<InfoPanel>().OnOurGameButtonClick(1);
         Find<InfoPanel>().OnOurGameButtonClick(0);
         Assert.Equal(new[] { "market://details?id=com.example.cow", "market://details?id=com.example.knights" }, Application.OpenedURLs);
+        // The App Store link on iOS, the default link on another platform.
+        Application.platform = RuntimePlatform.IPhonePlayer;
+        Find<InfoPanel>().OnOurGameButtonClick(1);
+        Application.platform = RuntimePlatform.WindowsPlayer;
+        Find<InfoPanel>().OnOurGameButtonClick(1);
+        Assert.Equal(new[] { "https://apps.example.com/cow", "https://example.com/cow" }, Application.OpenedURLs.GetRange(2, 2));
 
         Find<InfoPanel>().OnBackButtonClick();
         Engine.RunFrame();

@@ -73,6 +73,7 @@ namespace UnityEngine
 
     public struct Touch
     {
+        public int fingerId { get; set; }
         public TouchPhase phase { get; set; }
         public Vector2 position { get; set; }
     }
@@ -127,6 +128,8 @@ namespace UnityEngine
 
     public enum RuntimePlatform
     {
+        WindowsPlayer = 2,
+        IPhonePlayer = 8,
         Android = 11
     }
 
@@ -157,7 +160,7 @@ namespace UnityEngine
         }
 
         public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
-        public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
+        public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
         public static string identifier { get { return "com.example.ringsgame"; } }
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
         public static int targetFrameRate { get; set; }
