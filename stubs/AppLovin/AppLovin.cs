@@ -12,8 +12,12 @@ public static class AppLovin
     /// <summary> False while the network has no rewarded ad to fill a load (for tests). </summary>
     public static bool HasRewardedFill = true;
 
+    // A rewarded ad watched to the end: the reward is approved, then the ad closes. Declared before
+    // RewardedOutcome, since static fields are set in order.
+    private static readonly string[] s_approvedOutcome = { "REWARDAPPROVEDINFO", "HIDDENREWARDED" };
+
     /// <summary> What a shown rewarded ad sends after DISPLAYEDREWARDED (for tests: closed early, or no answer). </summary>
-    public static string[] RewardedOutcome = { "REWARDAPPROVEDINFO", "HIDDENREWARDED" };
+    public static string[] RewardedOutcome = s_approvedOutcome;
 
     private static string s_listenerName;
     private static bool s_interstitialPreloaded;
@@ -110,7 +114,7 @@ public static class AppLovin
     {
         IsBannerShown = false;
         HasRewardedFill = true;
-        RewardedOutcome = new[] { "REWARDAPPROVEDINFO", "HIDDENREWARDED" };
+        RewardedOutcome = s_approvedOutcome;
         s_generation++;
         s_listenerName = null;
         s_interstitialPreloaded = false;
